@@ -1,0 +1,534 @@
+using CashRegisterInterface;
+using CashRegisterInterface.Conf;
+using CashRegisterInterface.Entities.Parameters;
+using CashRegisterInterface.Types;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web.Http;
+using System.Web.Http.Cors;
+using static System.Reflection.BindingFlags;
+
+namespace ObdeNex.CashRegister.Ingenico
+{
+    using CashRegister = CashRegisterInterface.Conf.CashRegister;
+
+    [RoutePrefix("api/Service")]
+    public class ApiServiceController : ApiController
+    {
+        [RouteAttribute("CashRegisterHeader")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterHeader(header header)
+        {
+
+            ApiResult result = new ApiResult();
+            Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
+            if (Program.cashRegisterProviderFactory != null)
+            {
+                try
+                {
+
+                    result = Program.cashRegisterProviderFactory.Header(header);
+
+                    if (result.valid.Count == 0)
+                    {
+                        result = Program.cashRegisterProviderFactory.sale_info();
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    result.valid.Add(new Validation() { value = "ERROR / CashRegisterHeader :" + ex.Message });
+                }
+            }
+            else
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterConnection")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterConnection(Connection connection)
+        {
+            ApiResult result = new ApiResult();
+
+            CashRegister cashRegister = Config.get();
+            if (cashRegister == null)
+            {
+                cashRegister = new CashRegister();
+            }
+            Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
+            try
+            {
+
+                cashRegister.isConnected = false;
+
+                Program.cashRegisterProviderFactory = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+
+                result = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+
+                if (cashRegister == null) { cashRegister = new CashRegister(); }
+                if (result.valid.Count == 0)
+                {
+                    cashRegister.isConnected = true;
+                }
+                else
+                {
+                    cashRegister.isConnected = false;
+                }
+
+
+                if (cashRegister.isConnected)
+                {
+                    Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                }
+                else
+                {
+                    Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                }
+                Config.set(cashRegister);
+            }
+            catch (Exception ex)
+            {
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterConnection :" + ex.Message });
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterReConnection")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterReConnection()
+        {
+            ApiResult result = new ApiResult();
+
+            CashRegister cashRegister = Config.get();
+            if (cashRegister != null)
+            {
+                Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegister.connection.ipAddress);
+                try
+                {
+
+                    cashRegister.isConnected = false;
+
+                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+
+                    result = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+
+                    if (cashRegister == null) { cashRegister = new CashRegister(); }
+                    cashRegister.connection = cashRegister.connection;
+                    if (result.valid.Count == 0)
+                    {
+                        cashRegister.isConnected = (bool)result.result;
+                    }
+                    else
+                    {
+                        cashRegister.isConnected = false;
+                    }
+
+
+                    if (cashRegister.isConnected)
+                    {
+                        Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                    }
+                    else
+                    {
+                        Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                    }
+                    Config.set(cashRegister);
+                }
+                catch (Exception ex)
+                {
+                    result.valid.Add(new Validation() { value = "ERROR / CashRegisterReConnection :" + ex.Message });
+                }
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterUpdateParameter")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterUpdateParameter()
+        {
+            ApiResult result = new ApiResult();
+            Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
+            if (Program.cashRegisterProviderFactory != null)
+            {
+                try
+                {
+                    result = Program.cashRegisterProviderFactory.SetDefaultConfig();
+                }
+                catch (Exception ex)
+                {
+                    result.valid.Add(new Validation() { value = "ERROR / CashRegisterUpdateParameter :" + ex.Message });
+                    Config.logAsync("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + ex.Message);
+                }
+            }
+            else
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı. Parametreler yüklenemedi." });
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterDisConnection")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterDisConnection()
+        {
+            ApiResult result = new ApiResult();
+
+            CashRegister cashRegister = Config.get();
+            cashRegister.connection = null;
+            Program.cashRegisterProviderFactory = null;
+            result.result = true;
+
+            Config.set(cashRegister);
+            Config.logAsync("Yazarkasaya bağlantısı kesildi");
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterVoidReceipt")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterVoidReceipt(string order_id)
+        {
+            ApiResult result = new ApiResult();
+            Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + order_id);
+            try
+            {
+
+                result = Program.cashRegisterProviderFactory.VoidReceipt(order_id);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterVoidReceipt :" + ex.Message });
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterVoidLastReceipt")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterVoidLastReceipt()
+        {
+            ApiResult result = new ApiResult();
+            CashRegister config = Config.get();
+            try
+            {
+                for (int i = 0; i < 20; i++)
+                {
+                    if (result.valid.Count == 0)
+                    {
+                        result = Program.cashRegisterProviderFactory.CancelPaymentItem(i, config.order_id);
+                    }
+                }
+
+                result = Program.cashRegisterProviderFactory.VoidReceipt(config.order_id);
+
+                if (result.valid.Count == 0)
+                {
+                    Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + config.order_id);
+                }
+                else
+                {
+                    Config.logAsync("Yazarkasaya fiş/fatura iptal edilemedi." + config.order_id);
+                }
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterVoidLastReceipt :" + ex.Message });
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterXReport")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterXReport()
+        {
+            ApiResult result = new ApiResult();
+            Config.logAsync("Yazarkasaya XRaporu alınıyor.");
+            try
+            {
+                result = Program.cashRegisterProviderFactory.XReport();
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterXReport :" + ex.Message });
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterGetSale")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterGetSale()
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.GetSale();
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterGetSale :" + ex.Message });
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterZReport")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterZReport()
+        {
+            ApiResult result = new ApiResult();
+            Config.logAsync("Yazarkasaya ZRaporu alınıyor");
+            try
+            {
+                result = Program.cashRegisterProviderFactory.ZReport();
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterZReport :" + ex.Message });
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterPeriodicDateReport")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterPeriodicDateReport(PeriodicDateReport periodicDateReport)
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.PeriodicDateReport(periodicDateReport);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterPeriodicDateReport :" + ex.Message });
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterSale")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterSale(Sale sales)
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.Sale(sales);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterSale :" + ex.Message });
+                Config.logAsync("ERROR / CashRegisterSale :" + ex.Message);
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterProductItem")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterProductItem(System.Collections.Generic.List<ProductItem> saleItems)
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.ProductItem(saleItems);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterProductItem :" + ex.Message });
+                Config.logAsync("ERROR / CashRegisterProductItem :" + ex.Message);
+            }
+            return result;
+        }
+        [RouteAttribute("CashRegisterPaymentItem")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterPaymentItem(PaymentItem paymentItems)
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.PaymentItem(paymentItems);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterPaymentItem :" + ex.Message });
+                Config.logAsync("ERROR / CashRegisterPaymentItem :" + ex.Message);
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterReloadTransaction")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterReloadTransaction(int paymentIndex)
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.ReloadTransaction(paymentIndex);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterReloadTransaction :" + ex.Message });
+                Config.logAsync("ERROR / CashRegisterReloadTransaction :" + ex.Message);
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterCancelPaymentItem")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterCancelPaymentItem(int paymentSequenceNo, string order_id)
+        {
+            ApiResult result = new ApiResult();
+            try
+            {
+                result = Program.cashRegisterProviderFactory.CancelPaymentItem(paymentSequenceNo, order_id);
+            }
+            catch (Exception ex)
+            {
+                result.status = HttpStatusCode.InternalServerError;
+                result.valid.Add(new Validation() { value = "ERROR / CashRegisterCancelPaymentItem :" + ex.Message });
+                Config.logAsync("ERROR / CashRegisterCancelPaymentItem :" + ex.Message);
+            }
+            return result;
+        }
+
+        [RouteAttribute("CashRegisterCloseReceipt")]
+        [HttpPost]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
+        {
+            return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
+        }
+        [RouteAttribute("CashRegisterCloseLastReceipt")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterCloseLastReceipt()
+        {
+            ApiResult result = new ApiResult();
+            CashRegister config = Config.get();
+            return Program.cashRegisterProviderFactory.CloseReceipt(new string[0], config.order_id);
+        }
+        [RouteAttribute("CashRegisterIdleStatus")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult CashRegisterIdleStatus()
+        {
+            ApiResult result = new ApiResult();
+            return Program.cashRegisterProviderFactory.IdleStatus();
+        }
+        [RouteAttribute("health_check")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult health_check()
+        {
+            ApiResult result = new ApiResult();
+
+            return result;
+        }
+        [RouteAttribute("exit")]
+        [HttpGet]
+        [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
+        public ApiResult exit()
+        {
+            ApiResult result = new ApiResult();
+
+            new Task(() =>
+            {
+                exit_app();
+
+            }).Start();
+
+            return result;
+        }
+        public async System.Threading.Tasks.Task exit_app()
+        {
+            Thread.Sleep(100);
+            Environment.Exit(0);
+        }
+        public ApiResult CashRegister_Connection()
+        {
+            ApiResult result = new ApiResult();
+            CashRegister cashRegister = Config.get();
+            if (cashRegister != null && cashRegister.connection.providerID == CashRegisterProvider.GMP)
+            {
+                result.result = "true";
+                return result;
+            }
+
+            if (cashRegister == null) { return result; }
+            if (cashRegister.connection.providerID == CashRegisterProvider.GMP)
+            {
+                return result;
+            }
+            if (!cashRegister.isConnected || Program.cashRegisterProviderFactory == null)
+            {
+                Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
+                try
+                {
+
+                    cashRegister.isConnected = false;
+
+                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                    for (int i = 0; i < 4; i++)
+                    {
+                        if (result.status != HttpStatusCode.OK)
+                        {
+                            result = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                        }
+                    }
+
+
+                    if (cashRegister == null) { cashRegister = new CashRegister(); }
+                    cashRegister.connection = cashRegister.connection;
+                    if (result.valid.Count == 0)
+                    {
+                        cashRegister.isConnected = (bool)result.result;
+                    }
+                    else
+                    {
+                        cashRegister.isConnected = false;
+                    }
+
+
+                    if (cashRegister.isConnected)
+                    {
+                        Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                    }
+                    else
+                    {
+                        Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                    }
+                    Config.set(cashRegister);
+                }
+                catch (Exception ex)
+                {
+                    result.valid.Add(new Validation() { value = "ERROR / CashRegister_Connection :" + ex.Message });
+                }
+            }
+            return result;
+        }
+
+
+    }
+}

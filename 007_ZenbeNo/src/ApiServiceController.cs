@@ -1,0 +1,37 @@
+using System;
+using System.Net.Http;
+using System.Windows;
+using System.Web.Http;
+using System.Web.Http.Cors;
+using System.Threading.Tasks;
+
+namespace ZenbeNo
+{
+    [RoutePrefix("api/Service")]
+    public class ApiServiceController : ApiController
+    {
+        [EnableCorsAttribute("*", "*", "*", "X-My-Header")]
+        [Route("update")]
+        [HttpPost]
+        public async Task<string> update([FromBody] model model)
+        {
+            MainWindow.GlobalClass.model = model;
+
+
+            return "";
+        }
+
+        [EnableCorsAttribute("*", "*", "*", "X-My-Header")]
+        [Route("display")]
+        [HttpGet]
+        public async Task<string> display()
+        {
+            string displas = "";
+            foreach (var item in System.Windows.Forms.Screen.AllScreens)
+            {
+                displas += item.DeviceName.Replace(@"\", "");
+            }
+            return displas;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZenbeNo
+{
+    public static class AppStorage
+    {
+        public static string serverName { get; set; }
+
+
+    }
+}
