@@ -42,7 +42,8 @@ namespace Prinono
         MealCardPayment,
         CreditPayment,
         NoPayment,
-        OpenAccount
+        OpenAccount,
+        Undefined
     };
 
     /// <summary>

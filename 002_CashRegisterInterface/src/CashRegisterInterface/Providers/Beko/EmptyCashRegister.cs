@@ -126,7 +126,7 @@ namespace CashRegisterInterface.Providers.Beko
         public String ErrorDetailString()
         {
             PrinonoExtErrorDetail detail = PrinonoExt.ErrorDetail();
-            return (detail == PrinonoExtErrorDetail.None) ? "" : "Hata Detayı: " + (int)detail + " (" + detail.ToString() + ")";
+            return (detail == PrinonoExtErrorDetail.PrinonoNoErrorDetail) ? "" : "Hata Detayı: " + (int)detail + " (" + detail.ToString() + ")";
         }
         /// <summary>
         /// Answers OK without contacting the device, whatever the arguments.

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ObdeNex.CashRegister.Ingenico.Usb;
 using ObdeNex.CashRegister.Ingenico.GMPSmartDLL;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using System.Text;
 using System.Management;
 using System.Windows.Forms;
 using CashRegisterInterface.Entities;
-using CashRegisterInterface.Entities.Results;
 using CashRegisterInterface.Entities.Parameters;
 using CashRegisterInterface.Conf;
 using GMPSmartDLL = ObdeNex.CashRegister.Ingenico.GMPSmartDLL;
