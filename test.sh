@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build ObdeNex.slnx -nologo -v q
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
-for proj in tests/*/*.csproj; do
+for proj in $(dotnet sln ObdeNex.slnx list | grep '^tests/'); do
   dir=$(dirname "$proj"); name=$(basename "$proj" .csproj)
   if grep -q '<TargetFramework>net48<' "$proj"; then
     xvfb-run -a mono "$runner" "$dir/bin/Debug/$name.dll" -noshadow -parallel none
