@@ -1,7 +1,6 @@
 using System;
 using System.Web.Http;
 using Owin;
-using Microsoft.Owin;
 using System.Diagnostics;
 
 namespace ZenbeNo
