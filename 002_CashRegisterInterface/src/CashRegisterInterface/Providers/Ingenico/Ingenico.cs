@@ -1286,5 +1286,95 @@ namespace CashRegisterInterface.Providers.Ingenico
             this.ClearTransactionUniqueId(CurrentInterface);
             return apiResult;
         }
+
+        public ApiResult DisConnection()
+        {
+            ApiResult apiResult = new ApiResult();
+            apiResult.valid.Add(new Validation { value = "Cihaz desteklemiyor." });
+            return apiResult;
+        }
+
+        public ApiResult VoidItems()
+        {
+            ApiResult apiResult = new ApiResult();
+            apiResult.valid.Add(new Validation { value = "Cihaz desteklemiyor." });
+            return apiResult;
+        }
+
+        public ApiResult StatusCheck()
+        {
+            ApiResult apiResult = new ApiResult();
+            apiResult.valid.Add(new Validation { value = "Cihaz desteklemiyor." });
+            return apiResult;
+        }
+
+        /// <summary>
+        /// X raporu alınıyor
+        /// </summary>
+        public ApiResult XReport()
+        {
+            return this.FunctionReport(GMPSmartDLL.FunctionFlags.GMP_EXT_DEVICE_FUNC_BIT_X_RAPOR, new GMPSmartDLL.ST_FUNCTION_PARAMETERS());
+        }
+
+        /// <summary>
+        /// Z raporu alınıyor
+        /// </summary>
+        public ApiResult ZReport()
+        {
+            return this.FunctionReport(GMPSmartDLL.FunctionFlags.GMP_EXT_DEVICE_FUNC_BIT_Z_RAPOR, new GMPSmartDLL.ST_FUNCTION_PARAMETERS());
+        }
+
+        /// <summary>
+        /// İki tarih arası mali rapor alınıyor. Kopya ve detay seçimi cihaza gönderilmez.
+        /// </summary>
+        /// <param name="periodicDateReport"></param>
+        public ApiResult PeriodicDateReport(CashRegisterInterface.Entities.Parameters.PeriodicDateReport periodicDateReport)
+        {
+            GMPSmartDLL.ST_FUNCTION_PARAMETERS stFunctionParameters = new GMPSmartDLL.ST_FUNCTION_PARAMETERS();
+            stFunctionParameters.start.date = new GMPSmartDLL.ST_DATE { day = (byte)periodicDateReport.firstDay.Day, month = (byte)periodicDateReport.firstDay.Month, year = (ushort)periodicDateReport.firstDay.Year };
+            stFunctionParameters.finish.date = new GMPSmartDLL.ST_DATE { day = (byte)periodicDateReport.lastDay.Day, month = (byte)periodicDateReport.lastDay.Month, year = (ushort)periodicDateReport.lastDay.Year };
+            return this.FunctionReport(GMPSmartDLL.FunctionFlags.GMP_EXT_DEVICE_FUNC_BIT_MALI_RAPOR, stFunctionParameters);
+        }
+
+        private ApiResult FunctionReport(GMPSmartDLL.FunctionFlags functionFlag, GMPSmartDLL.ST_FUNCTION_PARAMETERS stFunctionParameters)
+        {
+            ApiResult apiResult = new ApiResult();
+            uint ret = GMPSmartDLL.GMPSmartDLL.FP3_FunctionReports(CurrentInterface, functionFlag, ref stFunctionParameters, 120000);
+            if (ret != GMPSmartDLL.GMPSmartDLL.FPTR_SUCCESS)
+            {
+                HandleErrorCode(ret);
+                apiResult.status = HttpStatusCode.BadRequest;
+                apiResult.valid.Add(new Validation { value = DisplayErrorMessage(ret) });
+            }
+            return apiResult;
+        }
+
+        /// <summary>
+        /// Tek seferde satış: başlık, ürünler, her ödeme ve fiş kapatma. İlk hata dönülür ve
+        /// fiş cihazda açık kalır.
+        /// </summary>
+        /// <param name="sales"></param>
+        public ApiResult Sale(CashRegisterInterface.Entities.Parameters.Sale sales)
+        {
+            ApiResult apiResult = this.Header(sales.header);
+            if (apiResult.valid.Count > 0)
+            {
+                return apiResult;
+            }
+            apiResult = this.ProductItem(sales.items);
+            if (apiResult.valid.Count > 0)
+            {
+                return apiResult;
+            }
+            foreach (var paymentItem in sales.payment_items)
+            {
+                apiResult = this.PaymentItem(paymentItem);
+                if (apiResult.valid.Count > 0)
+                {
+                    return apiResult;
+                }
+            }
+            return this.CloseReceipt(sales.footer_remark, sales.header.order_id);
+        }
     }
 }
