@@ -347,11 +347,11 @@ namespace CashRegisterInterface.Providers.Hugin
             ApiResult p = new ApiResult();
             var config = Config.get();
             // Tries payment sequences 0 to 9, matching the device limit of 10 payments per
-            // receipt. Failures are ignored, since most slots are empty. An empty order id passes
-            // the order guard only when no order is stored or the guard is off.
+            // receipt. Failures are ignored, since most slots are empty. The order id is passed on,
+            // so the order guard lets the cancels through for the stored order.
             for (int i = 0; i < 10; i++)
             {
-                CancelPaymentItem(i, "");
+                CancelPaymentItem(i, order_id);
             }
             var result = bridge.Printer.VoidReceipt();
             var res = CPResponse(result);
@@ -426,9 +426,9 @@ namespace CashRegisterInterface.Providers.Hugin
                         }
                     }
                     bridge.Printer.PrintRemarkLine(sale.footer_remark);
-                    // The close result is not parsed, so a failed close still reports OK.
-                    bridge.Printer.CloseReceipt(false);
-                    r.status = HttpStatusCode.OK;
+                    // Closed through CloseReceipt, so a failed close is reported and a finished sale
+                    // releases the order that Header stored for the order guard.
+                    r = CloseReceipt(null, sale.header.order_id);
                 }
             }
             else
