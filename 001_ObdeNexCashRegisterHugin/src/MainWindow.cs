@@ -3,6 +3,7 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using CashRegisterInterface;
+using CashRegisterInterface.Entities.Parameters;
 
 namespace ObdeNex.CashRegister.Hugin
 {
