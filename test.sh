@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
-dotnet build ObdeNex.slnx -nologo -v q
+dotnet build ObdeNex.slnx -nologo -v q -clp:ErrorsOnly
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 for proj in $(dotnet sln ObdeNex.slnx list | grep '^tests/'); do
   dir=$(dirname "$proj"); name=$(basename "$proj" .csproj)
