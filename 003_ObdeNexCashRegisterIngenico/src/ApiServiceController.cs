@@ -125,7 +125,7 @@ namespace ObdeNex.CashRegister.Ingenico
                     cashRegister.connection = cashRegister.connection;
                     if (result.valid.Count == 0)
                     {
-                        cashRegister.isConnected = (bool)result.result;
+                        cashRegister.isConnected = true;
                     }
                     else
                     {
