@@ -219,7 +219,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
             ApiResult apiResult = new ApiResult();
             CashRegister cashRegister = Config.get();
-            cashRegister.connection = null;
+            cashRegister.isConnected = false;
             Program.cashRegisterProviderFactory = null;
             apiResult.result = true;
             Config.set(cashRegister);
