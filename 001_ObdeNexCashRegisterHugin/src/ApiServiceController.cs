@@ -219,7 +219,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
             ApiResult apiResult = new ApiResult();
             CashRegister cashRegister = Config.get();
-            cashRegister.isConnected = false;
+            cashRegister.connection = null;
             Program.cashRegisterProviderFactory = null;
             apiResult.result = true;
             Config.set(cashRegister);

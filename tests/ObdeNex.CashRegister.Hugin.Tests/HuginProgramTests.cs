@@ -86,14 +86,13 @@ public class HuginProgramTests : IDisposable
     }
 
     [Fact]
-    public void DisConnectionKeepsTheAddressForConnectionAndReConnection()
+    public void ConnectionReConnectionAndDisConnection()
     {
         Assert.True((bool)Post("CashRegisterConnection", new { })["result"]);
+        Assert.True((bool)Get("CashRegisterReConnection")["result"]);
         Assert.True((bool)Get("CashRegisterDisConnection")["result"]);
         Assert.Null(Program.cashRegisterProviderFactory);
-        Assert.Equal(port, Config.get().connection.port);
-        Assert.True((bool)Post("CashRegisterConnection", new { })["result"]);
-        Assert.True((bool)Get("CashRegisterReConnection")["result"]);
+        Assert.Null(Config.get().connection);
     }
 
     [Fact]
