@@ -145,7 +145,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
                     if (result.valid.Count == 0)
                     {
-                        cashRegisterConfig.isConnected = (bool)result.result;
+                        cashRegisterConfig.isConnected = true;
                     }
                     else
                     {
