@@ -1,6 +1,6 @@
 // Stand-in for the connection classes of the register vendor's SDK (Hugin.Common), with only what
 // 002's Providers/Hugin/Hugin.cs uses. No socket is opened: the register behind an address is the
-// in-memory Register of this process (Register.cs), so "opening" needs a valid IP address and port.
+// in-memory Register of this process (CompactPrinter.cs), so "opening" needs a valid IP address and port.
 using System.Net;
 
 namespace Hugin.Common

@@ -14,6 +14,9 @@ public class BekoTests
     [Fact]
     public void HeaderIsRefusedWhileNoDeviceIsConnected()
     {
+        // Connected first, so that waiting for the flag to drop waits for this very callback.
+        beko.deviceStateCallback(true, "PN1");
+        Assert.True(SpinWait.SpinUntil(() => Beko.isDeviceConnceted, 5000));
         beko.deviceStateCallback(false, "PN1");
         Assert.True(SpinWait.SpinUntil(() => !Beko.isDeviceConnceted, 5000));
         var refused = beko.Header(new header { order_id = "B1" });

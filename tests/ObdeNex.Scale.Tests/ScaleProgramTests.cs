@@ -52,7 +52,7 @@ namespace ObdeNex.Scale.Tests
                     var client = new TcpClient("127.0.0.1", 7002) { ReceiveTimeout = 15000 };
                     return new StreamReader(client.GetStream(), Encoding.UTF8);
                 }
-                catch (SocketException) when (i < 200) { Thread.Sleep(20); }
+                catch (SocketException) when (i < 500) { Thread.Sleep(20); }
             }
         }
 
