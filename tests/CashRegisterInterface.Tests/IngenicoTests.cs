@@ -27,7 +27,7 @@ namespace CashRegisterInterface.Tests
         }
 
         [Fact]
-        public void Receipt_with_header_items_payment_and_close()
+        public void ReceiptWithHeaderItemsPaymentAndClose()
         {
             ICashRegisterProvider provider = Connect();
             Assert.Empty(provider.Header(new header { order_id = "1" }).valid);
@@ -46,7 +46,7 @@ namespace CashRegisterInterface.Tests
         }
 
         [Fact]
-        public void Register_error_reaches_valid()
+        public void RegisterErrorReachesValid()
         {
             ICashRegisterProvider provider = Connect();
             provider.Header(new header { order_id = "3" });

@@ -78,7 +78,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Start_serves_the_api_and_needs_GMP_XML()
+        public void StartServesTheApiAndNeedsGMPXML()
         {
             Assert.Equal(200, (int)Get("health_check")["status"]);
             File.Delete(Path.Combine(Dir, "GMP.XML"));
@@ -86,7 +86,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Connection_ReConnection_and_DisConnection()
+        public void ConnectionReConnectionAndDisConnection()
         {
             Assert.Empty(Post("CashRegisterConnection", new Connection())["valid"]);
             Assert.Empty(Get("CashRegisterReConnection")["valid"]);
@@ -97,7 +97,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Receipt_step_by_step_refuses_another_orders_payment()
+        public void ReceiptStepByStepRefusesAnotherOrdersPayment()
         {
             CashRegister config = Config.get();
             config.order_id = "A7";
@@ -114,7 +114,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Sale_with_discount_and_cash_closes_the_receipt()
+        public void SaleWithDiscountAndCashClosesTheReceipt()
         {
             Sale sale = new Sale { header = new header { order_id = "S1" }, items = new List<ProductItem>(Item(10)), payment_items = new List<PaymentItem> { new PaymentItem { paymentType = 9, price = 2 }, Cash(8) }, footer_remark = new[] { "iyi günler" } };
             Assert.Empty(Post("CashRegisterSale", sale)["valid"]);
@@ -122,7 +122,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void VoidLastReceipt_cancels_the_payments_that_stop_VoidReceipt()
+        public void VoidLastReceiptCancelsThePaymentsThatStopVoidReceipt()
         {
             Post("CashRegisterHeader", new header { order_id = "V1" });
             Post("CashRegisterProductItem", Item(7.5m));
@@ -136,7 +136,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Reports_and_Z_starts_the_next_day()
+        public void ReportsAndZStartsTheNextDay()
         {
             int z = (int)Post("CashRegisterHeader", new header())["result"]["Zno"];
             Get("CashRegisterVoidReceipt?order_id=R");
@@ -148,7 +148,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Status_GetSale_and_ReloadTransaction()
+        public void StatusGetSaleAndReloadTransaction()
         {
             Post("CashRegisterHeader", new header { order_id = "T1" });
             Post("CashRegisterProductItem", Item(7.5m));
@@ -163,7 +163,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void UpdateParameter_without_password_gives_the_register_error_and_the_tray_item_saves()
+        public void UpdateParameterWithoutPasswordGivesTheRegisterErrorAndTheTrayItemSaves()
         {
             CashRegister config = Config.get();
             config.connection.password = null;
@@ -175,7 +175,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Open_lists_the_departments_written_by_UpdateParameter()
+        public void OpenListsTheDepartmentsWrittenByUpdateParameter()
         {
             Assert.Empty(Get("CashRegisterUpdateParameter")["valid"]);
             using (MainWindow window = Click("toolStripMenuItem1"))
@@ -185,7 +185,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void Exit_stops_the_api()
+        public void ExitStopsTheApi()
         {
             Click("Exit").Dispose();
             Application.DoEvents(); // takes the quit message Application.Exit posts, which would end the next test's loop

@@ -64,7 +64,7 @@ public class Form1Tests : IDisposable
     string[] Rows => On(() => ((ListBox)form.Controls["listBox1"]).Items.Cast<string>().ToArray());
 
     [Fact]
-    public void Start_ShowsHeaderRowMinimizedToTray()
+    public void StartShowsHeaderRowMinimizedToTray()
     {
         Assert.StartsWith("ÇağrıNo", Assert.Single(Rows));
         // Under Mono without a window manager WindowState may read Normal again once hidden;
@@ -73,7 +73,7 @@ public class Form1Tests : IDisposable
     }
 
     [Fact]
-    public void Label_FollowsDeviceConnection()
+    public void LabelFollowsDeviceConnection()
     {
         input.Lines.Add("4711 1 05321234567");
         Until(() => Label == "Cihaz No: 4711");
@@ -82,7 +82,7 @@ public class Form1Tests : IDisposable
     }
 
     [Fact]
-    public void Calls_ListedNewestFirst_AndReported()
+    public void CallsListedNewestFirstAndReported()
     {
         var api = new HttpListener();
         api.Prefixes.Add("http://" + Config.get().callerid.Single().api_url + "/");
@@ -105,7 +105,7 @@ public class Form1Tests : IDisposable
     }
 
     [Fact]
-    public void TrayDoubleClick_RestoresWindow()
+    public void TrayDoubleClickRestoresWindow()
     {
         var doubleClick = typeof(NotifyIcon).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
         form.Invoke((Action)(() => doubleClick.Invoke(tray, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) })));
