@@ -36,6 +36,9 @@ public class PrinoNoProgramTests : IDisposable
     public void Dispose() { server.Dispose(); }
 
     // Closes the next message box (the hub's answers show one from a pool thread) and gives its text.
+    // Mono sets a handle before its thread: until InvokeRequired, Invoke would run Close on this thread.
+    // Then waits until the box's own thread has destroyed it: Mono ignores a close while another
+    // modal box is active.
     static string CloseMessageBox()
     {
         var text = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic).GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -43,9 +46,10 @@ public class PrinoNoProgramTests : IDisposable
         {
             try
             {
-                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox) && f.IsHandleCreated);
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox) && f.IsHandleCreated && f.InvokeRequired);
                 if (box == null) continue;
                 box.Invoke((Action)box.Close);
+                SpinWait.SpinUntil(() => !box.IsHandleCreated, 5000);
                 return (string)text.GetValue(box);
             }
             catch (InvalidOperationException) { } // the form list changed while read
@@ -152,15 +156,20 @@ public class PrinoNoProgramTests : IDisposable
         }
     }
 
+    // Exit is clicked on the loop's own thread once the window is shown. On any other thread (Mono's
+    // Invoke runs inline until the handle's thread is set) Application.Exit posts its quit to the
+    // thread that first used WinForms, a message box's pool thread, and the loop never ends.
     [Fact]
     public void ExitStopsTheApiAndEndsTheLoop()
     {
-        MainWindow window = null;
-        var ui = new Thread(() => { window = new MainWindow(server); Application.Run(window); });
+        var ui = new Thread(() =>
+        {
+            var window = new MainWindow(server);
+            window.Shown += (s, e) => window.BeginInvoke((Action)(() => Click(window, "Exit")));
+            Application.Run(window);
+        });
         ui.SetApartmentState(ApartmentState.STA);
         ui.Start();
-        Assert.True(SpinWait.SpinUntil(() => window != null && window.IsHandleCreated, 5000));
-        window.Invoke((Action)(() => Click(window, "Exit")));
         Assert.True(ui.Join(5000));
         Assert.ThrowsAny<Exception>(() => Call("health_check"));
     }
