@@ -10,7 +10,7 @@ runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 for proj in $(dotnet sln ObdeNex.slnx list | grep '^tests/'); do
   dir=$(dirname "$proj"); name=$(basename "$proj" .csproj)
   if grep -q '<TargetFramework>net48<' "$proj"; then
-    xvfb-run -a mono "$runner" "$dir/bin/Debug/$name.dll" -noshadow -parallel none
+    xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" mono "$runner" "$dir/bin/Debug/$name.dll" -noshadow -parallel none
   else
     dotnet test "$proj" --no-build -nologo
   fi
