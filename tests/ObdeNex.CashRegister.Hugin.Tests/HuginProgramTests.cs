@@ -180,7 +180,7 @@ public class HuginProgramTests : IDisposable
     [Fact]
     public void ExitTrayItemStopsTheApi()
     {
-        // On a thread of its own: Application.Exit leaves a quit message in the thread's queue.
+        // Off the test thread. Mono posts Application.Exit's quit message to the thread that first used WinForms.
         var thread = new Thread(() => { using (var window = new MainWindow(server)) Click(window, "Exit"); });
         thread.Start();
         thread.Join();
