@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Shapes;
 
+using Microsoft.Owin;
 using Owin;
 using Microsoft.Owin.Hosting;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Web.Http;
 using Owin;
+using Microsoft.Owin;
 using System.Diagnostics;
 
 namespace ZenbeNo

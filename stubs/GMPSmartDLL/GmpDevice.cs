@@ -37,7 +37,8 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
         public static uint ZReports;
         public static uint LastFNo;
         public static ST_DEPARTMENT[] Departments = new ST_DEPARTMENT[0];
-        public static ST_TAX_RATE[] TaxRates = new ST_TAX_RATE[0];
+        // The table the register comes with: slots 0 to 3 at 0 %, 1 %, 10 % and 20 %, in hundredths.
+        public static ST_TAX_RATE[] TaxRates = new ushort[] { 0, 100, 1000, 2000 }.Select(rate => new ST_TAX_RATE { taxRate = rate }).ToArray();
         private static ulong lastHandle;
         public static Transaction Open;
 

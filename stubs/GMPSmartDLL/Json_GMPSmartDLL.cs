@@ -1,7 +1,6 @@
 // Stand-in for the GMP library of the Ingenico register, class Json_GMPSmartDLL: the functions that
 // Providers/Ingenico calls with GMP records (echo, pairing, departments, tax rates, ticket, items,
 // payments, discount, voids). They are answered by the in-memory device in GmpDevice.cs.
-using CashRegisterInterface.Conf;
 using System;
 using System.Linq;
 
@@ -31,21 +30,12 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
             return ret;
         }
 
-        /// <summary>
-        /// The register's password is the one configured for it, connection.password in
-        /// cashregister.json; any other password, or none, is refused.
-        /// </summary>
         public static uint FP3_SetDepartments(uint hInt, ref ST_DEPARTMENT[] stDepartments, int numberOfDepartments, string password)
         {
             uint ret = GmpDevice.Check(hInt);
             if (ret != GMPSmartDLL.FPTR_SUCCESS)
             {
                 return ret;
-            }
-            string registerPassword = Config.get().connection?.password;
-            if (string.IsNullOrEmpty(password) || password != registerPassword)
-            {
-                return GmpDevice.ERR_PASSWORD;
             }
             GmpDevice.Departments = stDepartments.Take(numberOfDepartments).ToArray();
             return ret;

@@ -1,7 +1,8 @@
 // Stand-in for the printer classes of the register vendor's SDK (Hugin.POS.CompactPrinter.FP300) and
 // for the register itself, with only what 002's Providers/Hugin/Hugin.cs calls. Every command answers
-// "code|sequence|fields..." with the codes of Hugin.cs's ErrorCode, from the state that the commands
-// build up in an in-memory register, one per connection address, kept for the life of the process.
+// "code|sequence|fields..." (a department, VAT rate or credit: "code|slot|fields...") with the codes
+// of Hugin.cs's ErrorCode, from the state that the commands build up in an in-memory register, one
+// per connection address, kept for the life of the process.
 using Hugin.Common;
 using System;
 using System.Collections.Generic;
@@ -85,10 +86,13 @@ namespace Hugin.POS.CompactPrinter.FP300
         internal decimal Total { get { return items.Sum(i => i ?? 0); } }
         internal decimal Paid { get { return payments.Values.Sum(); } }
 
-        internal string Reply(int code, params object[] fields)
+        internal string Reply(int code, params object[] fields) { return Slot(code, ++sequence, fields); }
+
+        /// <summary>A definition's reply: field 1 carries the slot asked for, where a reply carries its sequence.</summary>
+        internal string Slot(int code, int slot, params object[] fields)
         {
             lastCode = code;
-            return string.Join("|", new object[] { code, ++sequence }.Concat(fields).Select(f => Convert.ToString(f, CultureInfo.InvariantCulture)));
+            return string.Join("|", new object[] { code, slot }.Concat(fields).Select(f => Convert.ToString(f, CultureInfo.InvariantCulture)));
         }
 
         internal string LastLog() { return Reply(0, lastCode); }
@@ -130,9 +134,9 @@ namespace Hugin.POS.CompactPrinter.FP300
             return r.Reply(0, r.receiptNo, r.zNo, r.dailyTotal, r.zDate.ToString("yyyy-MM-dd"), r.version);
         }
 
-        public string GetDepartment(int id) { var r = R; return r.departments.TryGetValue(id, out object[] d) ? r.Reply(0, d) : r.Reply(72); }
-        public string GetVATRate(int id) { var r = R; return r.vat.TryGetValue(id, out decimal v) ? r.Reply(0, v) : r.Reply(71); }
-        public string GetCreditInfo(int id) { var r = R; return r.credits.TryGetValue(id, out string c) ? r.Reply(0, c) : r.Reply(74); }
+        public string GetDepartment(int id) { var r = R; return r.departments.TryGetValue(id, out object[] d) ? r.Slot(0, id, d) : r.Slot(72, id); }
+        public string GetVATRate(int id) { var r = R; return r.vat.TryGetValue(id, out decimal v) ? r.Slot(0, id, v) : r.Slot(71, id); }
+        public string GetCreditInfo(int id) { var r = R; return r.credits.TryGetValue(id, out string c) ? r.Slot(0, id, c) : r.Slot(74, id); }
 
         /// <summary>Refused (ERR_HAS_SALE) unless the last document is a Z report.</summary>
         public string SetVATRate(int id, decimal rate)

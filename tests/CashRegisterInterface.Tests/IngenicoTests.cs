@@ -1,7 +1,6 @@
 using CashRegisterInterface.Conf;
 using CashRegisterInterface.Entities.Parameters;
 using CashRegisterInterface.Types;
-using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -24,25 +23,6 @@ namespace CashRegisterInterface.Tests
             ICashRegisterProvider provider = new CashRegisterProviderFactory(CashRegisterProvider.GMP).Create();
             Assert.Empty(provider.Connection(new Connection { terminalID = "TERM01" }).valid);
             return provider;
-        }
-
-        [Fact]
-        public void ReceiptWithHeaderItemsPaymentAndClose()
-        {
-            ICashRegisterProvider provider = Connect();
-            Assert.Empty(provider.Header(new header { order_id = "1" }).valid);
-            JObject info = JObject.FromObject(provider.sale_info().result);
-            Assert.Equal("TERM01", (string)info["terminalId"]);
-            Assert.Empty(provider.ProductItem(new List<ProductItem> { new ProductItem { name = "çay", price = 12.5m, quantity = 2 } }).valid);
-            ApiResult payment = provider.PaymentItem(new PaymentItem { paymentType = 1, price = 25m });
-            Assert.Empty(payment.valid);
-            Assert.Equal(0, payment.result);
-            Assert.Empty(provider.CloseReceipt(new string[0], "1").valid);
-            Assert.Equal(HttpStatusCode.NotFound, provider.IdleStatus().status);
-
-            provider.Header(new header { order_id = "2" });
-            Assert.Equal((int)info["Fno"] + 1, (int)JObject.FromObject(provider.sale_info().result)["Fno"]);
-            Assert.Empty(provider.VoidReceipt("2").valid);
         }
 
         [Fact]

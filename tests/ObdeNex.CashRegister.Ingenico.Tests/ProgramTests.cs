@@ -175,11 +175,12 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
         }
 
         [Fact]
-        public void OpenListsTheDepartmentsWrittenByUpdateParameter()
+        public void OpenListsTheTaxRatesAndTheDepartmentsWrittenByUpdateParameter()
         {
             Assert.Empty(Get("CashRegisterUpdateParameter")["valid"]);
             using (MainWindow window = Click("toolStripMenuItem1"))
             {
+                Assert.Contains("3    % 20.00", window.Controls[0].Text);
                 Assert.Contains("GIDA", window.Controls[0].Text);
             }
         }

@@ -18,7 +18,7 @@ namespace CashRegisterInterface
         /// </summary>
         public string FixTurkishUpperCase(string text)
         {
-            return text == null ? null : text.ToUpper(new CultureInfo("tr-TR"));
+            return text.ToUpper(new CultureInfo("tr-TR"));
         }
 
         /// <summary>
