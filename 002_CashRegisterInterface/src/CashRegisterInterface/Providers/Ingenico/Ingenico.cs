@@ -1289,19 +1289,20 @@ namespace CashRegisterInterface.Providers.Ingenico
 
         public ApiResult DisConnection()
         {
-            ApiResult apiResult = new ApiResult();
-            apiResult.valid.Add(new Validation { value = "Cihaz desteklemiyor." });
-            return apiResult;
+            return NotSupported();
         }
 
         public ApiResult VoidItems()
         {
-            ApiResult apiResult = new ApiResult();
-            apiResult.valid.Add(new Validation { value = "Cihaz desteklemiyor." });
-            return apiResult;
+            return NotSupported();
         }
 
         public ApiResult StatusCheck()
+        {
+            return NotSupported();
+        }
+
+        private static ApiResult NotSupported()
         {
             ApiResult apiResult = new ApiResult();
             apiResult.valid.Add(new Validation { value = "Cihaz desteklemiyor." });
