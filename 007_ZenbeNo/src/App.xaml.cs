@@ -10,6 +10,7 @@ namespace ZenbeNo
     /// </summary>
     public partial class App : Application
     {
+        private static System.Threading.Mutex m;
 
         private void App_Startup(object sender, StartupEventArgs e)
         {
@@ -23,7 +24,6 @@ namespace ZenbeNo
 
             string displayName = "";
             bool createdNew;
-            System.Threading.Mutex m = null;
             m = new System.Threading.Mutex(true, "ZenbeNo", out createdNew);
             if (!createdNew)
             {
@@ -44,7 +44,7 @@ namespace ZenbeNo
             }
             if (displayName != "")
             {
-                if (System.Windows.Forms.Screen.AllScreens.Length > 1)
+                if (System.Windows.Forms.Screen.AllScreens.Length > 1 && System.Windows.Forms.Screen.AllScreens.Any(x => x.DeviceName.Replace(@"\", "") == displayName))
                 {
                     var secondWindow = new MainWindow();
                     secondWindow.WindowState = WindowState.Minimized;

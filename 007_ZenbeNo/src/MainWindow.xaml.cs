@@ -46,14 +46,15 @@ namespace ZenbeNo
             {
                 this.Dispatcher.BeginInvoke((Action)(async () =>
                 {
+                    model shown = GlobalClass.model;
                     string html = "";
-                    if (GlobalClass.model.template == "NewOrder")
+                    if (shown.template == "NewOrder")
                     {
                         html = System.IO.File.ReadAllText(path + @"\Template\NewOrder.html");
 
                         string body_html = "";
 
-                        var rows = JsonConvert.DeserializeObject<List<OrderRow>>(GlobalClass.model.data);
+                        var rows = JsonConvert.DeserializeObject<List<OrderRow>>(shown.data);
                         foreach (var item in rows)
                         {
 
@@ -67,18 +68,18 @@ namespace ZenbeNo
                         html = html.Replace("{TEMPLATE}", body_html);
                         html = html.Replace("{TOTAL}", string.Format("{0:0.0,0}", rows.Sum(p => p.amount)));
                     }
-                    else if (GlobalClass.model.template == "Slider")
+                    else if (shown.template == "Slider")
                     {
                         html = System.IO.File.ReadAllText(path + @"\Template\Slider.html");
                         string body_html = "";
-                        var rows = JsonConvert.DeserializeObject<List<Slider>>(GlobalClass.model.data);
+                        var rows = JsonConvert.DeserializeObject<List<Slider>>(shown.data);
                         foreach (var item in rows)
                         {
                             body_html += JsonConvert.ToString(item.fileName, '\'', StringEscapeHandling.EscapeHtml) + ",";
                         }
                         html = html.Replace("{SLIDER}", "[" + body_html + "]");
                     }
-                    else if (GlobalClass.model.template == "Exit")
+                    else if (shown.template == "Exit")
                     {
                         Environment.Exit(0);
                     }
@@ -87,7 +88,7 @@ namespace ZenbeNo
                         html = System.IO.File.ReadAllText(path + @"\Template\Main.html");
                     }
                     myBrowser.NavigateToString(html);
-                    GlobalClass.model.template = "";
+                    shown.template = "";
                 })).Wait();
             }
         }
