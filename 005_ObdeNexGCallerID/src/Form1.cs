@@ -82,10 +82,14 @@ namespace ObdeNex.GCallerID
             string DeviceID = e.devSerialNo;
             string LineNumber = e.lineNo;
             string CallerID = e.phoneNo;
-            // Throws if the config has no callerid list or no entry with type_id 2; the URL is
-            // always plain http whatever is_use_ssl says.
-            Send("http://"+ config.callerid.Where(p=> p.type_id == 2).FirstOrDefault().api_url + "/api/callerid/callrequest?CompanyID=" + config.callerid.Where(p => p.type_id == 2).FirstOrDefault().company_id + "&NCID="
-                + Uri.EscapeDataString(DeviceID ?? "") + "&CD=" + Uri.EscapeDataString(CallerID ?? "") + "&LINENUMBER=" + Uri.EscapeDataString(LineNumber ?? ""));
+            // The call is reported only when the config has an entry with type_id 2, over https
+            // when that entry's is_use_ssl is set.
+            callerid api = config.callerid?.FirstOrDefault(p => p.type_id == 2);
+            if (api != null)
+            {
+                Send((api.is_use_ssl ? "https://" : "http://") + api.api_url + "/api/callerid/callrequest?CompanyID=" + api.company_id + "&NCID="
+                    + Uri.EscapeDataString(DeviceID ?? "") + "&CD=" + Uri.EscapeDataString(CallerID ?? "") + "&LINENUMBER=" + Uri.EscapeDataString(LineNumber ?? ""));
+            }
 
         }
         /// <summary>
@@ -96,8 +100,10 @@ namespace ObdeNex.GCallerID
         {
             try
             {
-                HttpClient client = new HttpClient();
-                string responseBody = await client.GetStringAsync(uri); 
+                using (HttpClient client = new HttpClient())
+                {
+                    string responseBody = await client.GetStringAsync(uri); 
+                }
             }
             catch(Exception)
             {

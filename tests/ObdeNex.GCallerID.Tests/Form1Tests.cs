@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -62,6 +63,7 @@ public class Form1Tests : IDisposable
     }
     string Label => On(() => form.Controls["lblConnection"].Text);
     string[] Rows => On(() => ((ListBox)form.Controls["listBox1"]).Items.Cast<string>().ToArray());
+    static void UseConfig(ConfigEntities config) => typeof(Form1).GetField("config", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, config);
 
     [Fact]
     public void StartShowsHeaderRowMinimizedToTray()
@@ -102,6 +104,34 @@ public class Form1Tests : IDisposable
             Assert.Matches(@"^01 .* 4711 +1 +05321234567$", rows[2]);
         }
         finally { api.Close(); }
+    }
+
+    [Fact]
+    public void SslEntryReportedOverHttps()
+    {
+        var entry = Config.get().callerid.Single();
+        entry.is_use_ssl = true;
+        UseConfig(new ConfigEntities { callerid = new[] { entry } });
+        var api = new TcpListener(IPAddress.Loopback, new Uri("http://" + entry.api_url).Port);
+        api.Start();
+        try
+        {
+            input.Lines.Add("4711 1 05321234567");
+            using (var client = api.AcceptTcpClient())
+                Assert.Equal(0x16, client.GetStream().ReadByte()); // a TLS handshake record, not "GET"
+        }
+        finally { api.Stop(); }
+    }
+
+    [Fact]
+    public void CallListedWithoutReportEntry()
+    {
+        UseConfig(new ConfigEntities()); // the default config: no callerid list
+        // Called straight, as the device control raises it: the stand-in's posted call would hide a throw.
+        var onCall = typeof(Form1).GetMethod("axGCallerID_Component1_OnCallerID", BindingFlags.NonPublic | BindingFlags.Instance);
+        var call = new AxGCallerID1C.IGCallerID_ComponentEvents_OnCallerIDEvent { devSerialNo = "4711", lineNo = "1", phoneNo = "05321234567" };
+        form.Invoke((Action)(() => onCall.Invoke(form, new object[] { null, call })));
+        Assert.Equal(2, Rows.Length);
     }
 
     [Fact]
