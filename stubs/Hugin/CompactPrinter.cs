@@ -80,6 +80,7 @@ namespace Hugin.POS.CompactPrinter.FP300
         internal readonly List<DateTime> zDates = new List<DateTime>();
         internal decimal dailyTotal;
         internal bool open;
+        internal string fiscalNo;
         // Item amounts by position (null once voided) and payments by sequence number.
         internal readonly List<decimal?> items = new List<decimal?>();
         internal readonly Dictionary<int, decimal> payments = new Dictionary<int, decimal>();
@@ -96,6 +97,9 @@ namespace Hugin.POS.CompactPrinter.FP300
         }
 
         internal string LastLog() { return Reply(0, lastCode); }
+
+        /// <summary>A register pairs only under the fiscal number of its first pairing.</summary>
+        internal bool Pair(string no) { if (fiscalNo == null) fiscalNo = no; return fiscalNo == no; }
     }
 
     public class CompactPrinter : ICompactPrinter
@@ -108,7 +112,7 @@ namespace Hugin.POS.CompactPrinter.FP300
         public bool Connect(object comm, DeviceInfo info)
         {
             SetCommObject(comm);
-            return this.comm != null && this.comm.IsOpen;
+            return this.comm != null && this.comm.IsOpen && R.Pair(FiscalRegisterNo);
         }
 
         public void SetCommObject(object comm)

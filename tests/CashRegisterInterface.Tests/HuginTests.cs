@@ -33,6 +33,14 @@ public class HuginTests
     private static PaymentItem Pay(int type, decimal price) { return new PaymentItem { paymentType = type, price = price }; }
 
     [Fact]
+    public void APairingTheRegisterRefusesIsNotConnected()
+    {
+        var other = Config.get().connection;
+        other.terminalID = "8";
+        Assert.False((bool)hugin.Connection(other).result);
+    }
+
+    [Fact]
     public void PaymentTypesAreMappedAndAnUnknownOneIsRefused()
     {
         Receipt("A", 100);

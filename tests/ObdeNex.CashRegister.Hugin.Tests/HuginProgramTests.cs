@@ -173,7 +173,7 @@ public class HuginProgramTests : IDisposable
             Click(window, "toolStripMenuItem1");
             var text = ((RichTextBox)Field(window, "logs")).Text;
             Assert.Contains("KREDİ TANIMLARI" + Environment.NewLine + "CARISATIS", text);
-            Assert.Contains("DEPARTMAN TANIMLARI" + Environment.NewLine + "GIDA      |2         |0         |%0", text);
+            Assert.Contains("DEPARTMAN TANIMLARI" + Environment.NewLine + "GIDA      |2         |2         |%10", text);
         }
     }
 

@@ -52,8 +52,9 @@ namespace CashRegisterInterface.Providers.Hugin
             var p = new ApiResult();
             try
             {
-                // Clearing the shared connection first means the null branch below always runs.
-                // The two else branches are reached only if this assignment throws.
+                // Closing and clearing the shared connection first means the null branch below
+                // always runs. The two else branches are reached only if this throws.
+                Connection?.Close();
                 Connection = null;
             }
             catch (Exception e)
@@ -225,9 +226,9 @@ namespace CashRegisterInterface.Providers.Hugin
                 var dept = bridge.Printer.GetDepartment(i);
                 if (dept.Split('|').Length > 2)
                 {
-                    // The VAT slot read is `i - 1`. For department 0 this asks for slot -1, whose
-                    // reply must then start with "0" for the department to be listed.
-                    var vat = bridge.Printer.GetVATRate(i - 1);
+                    // The VAT slot read is the department's own (field 3), whose reply must then
+                    // start with "0" for the department to be listed.
+                    var vat = bridge.Printer.GetVATRate(Convert.ToInt32(dept.Split('|')[3]));
                     if (vat.Split('|')[0] == "0")
                     {
                         // Each row is built from padded columns: department field 2, field 3, VAT
@@ -832,7 +833,7 @@ namespace CashRegisterInterface.Providers.Hugin
         }
         /// <summary>
         /// Pairs this PC with the device and binds the printer to the open connection. It reports
-        /// true even when Connect fails, as long as nothing throws.
+        /// false when the device refuses the pairing or a step throws.
         /// </summary>
         private ApiResult MatchExDevice(int port, string terminalno)
         {
@@ -864,6 +865,9 @@ namespace CashRegisterInterface.Providers.Hugin
                     if (!printer.Connect(conn.ToObject(), info))
                     {
                         isMatchedBefore = false;
+                        bridge = this;
+                        ApiResult.result = false;
+                        return ApiResult;
                     }
                 }
                 // The connection buffer is resized to the printer's reported size before commands
