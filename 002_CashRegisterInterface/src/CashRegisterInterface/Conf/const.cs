@@ -23,13 +23,13 @@ namespace CashRegisterInterface.Conf
                 Directory.CreateDirectory(path + @"\receipts");
             }
             // The file is deleted before it is opened in append mode, so it holds only the latest
-            // header. The delete happens outside the lock.
-            if (File.Exists(filepath))
-            {
-                File.Delete(filepath);
-            }
+            // header. The delete happens inside the lock.
             lock (receipt_locker)
             {
+                if (File.Exists(filepath))
+                {
+                    File.Delete(filepath);
+                }
                 using (StreamWriter sw_error = new StreamWriter(filepath, true))
                 {
                     sw_error.Write(JsonConvert.SerializeObject(header));

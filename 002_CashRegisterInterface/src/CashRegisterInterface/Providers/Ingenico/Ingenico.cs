@@ -146,9 +146,9 @@ namespace CashRegisterInterface.Providers.Ingenico
             ret = GMPSmartDLL.GMPSmartDLL.FP3_Close(CurrentInterface, hTrx, 10000);
             if (ret == GMPSmartDLL.GMPSmartDLL.FPTR_SUCCESS)
             {
-                // A successful close wipes the messages from the print steps, but status keeps any
-                // BadRequest set by them.
+                // A successful close wipes the messages from the print steps and their BadRequest.
                 apiResult.valid.Clear();
+                apiResult.status = HttpStatusCode.OK;
                 // The handle is forgotten only after the device confirms the close. A failed close
                 // keeps it so the receipt can still be closed or voided later.
                 this.DeleteTrxHandles(CurrentInterface, hTrx);
@@ -272,7 +272,7 @@ namespace CashRegisterInterface.Providers.Ingenico
             stPairing.szEcrSerialNumber = connection.terminalID;
             stPairing.szProcOrderNumber = "";
             stPairing.szProcDate = DateTime.Now.ToString("dd.MM.yyyy");
-            stPairing.szProcTime = DateTime.Now.ToString("dd.MM.yyyy");
+            stPairing.szProcTime = DateTime.Now.ToString("HH:mm:ss");
             ret = GMPSmartDLL.Json_GMPSmartDLL.FP3_StartPairingInit(CurrentInterface, ref stPairing, ref pairingResp, 10000);
             if (ret != 0)
             {

@@ -75,7 +75,7 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
     public enum EItemOptions
     {
         ITEM_OPTION_TAX_EXCEPTION_TAXLESS = 0x1000,              // VATTaxlessExceptFlag from OFM
-        ITEM_TAX_EXCEPTION_VAT_INCLUDED_TO_PRICE = 0x1000,                    // VATIncludedExceptFlag from OFM
+        ITEM_TAX_EXCEPTION_VAT_INCLUDED_TO_PRICE = 0x2000,                    // VATIncludedExceptFlag from OFM
         ITEM_TAX_EXCEPTION_VAT_NOT_INCLUDED_TO_PRICE = 0x8000                // VATNoChangeExceptFlag from OFM
     };
 
