@@ -132,6 +132,9 @@ namespace ObdeNex.Scale
                             Thread.Sleep(150);
                         }
                     }
+                    // The using block disposes only the first port; a replacement opened in the loop
+                    // is closed here.
+                    try { sp.Dispose(); } catch { }
 
                     _tcp.Stop();
                     Console.ReadLine();
@@ -151,6 +154,7 @@ namespace ObdeNex.Scale
                 // Open can throw for a busy port or invalid settings. Every failure here becomes
                 // null so scanning goes on to the next profile.
                 SerialPort sp = p.Open();
+                sp.ReadTimeout = cfg.ReadTimeoutMs;
                 Prime(sp, cfg);
                 if (QuickSniff(sp, cfg)) return sp;
                 try { sp.Close(); } catch { }
@@ -273,6 +277,7 @@ namespace ObdeNex.Scale
             private readonly byte[] _buf = new byte[4096];
             private readonly StringBuilder _line = new StringBuilder(256);
             private long _lastDataTicks;
+            private long _lastKickTicks;
 
             public bool IsAlive { get; private set; }
 
@@ -335,13 +340,13 @@ namespace ObdeNex.Scale
                         }
                         else
                         {
-                            // After re-priming, the timestamp is reset so a silent scale is kicked
-                            // once per QuietKickMs and not on every empty read. This also makes
-                            // HadRecentData report recent data right after a kick.
-                            if (ElapsedMs(_lastDataTicks) > _cfg.QuietKickMs)
+                            // The kick time is kept apart from the data time, so a silent scale is
+                            // kicked once per QuietKickMs and not on every empty read, while
+                            // HadRecentData still reports that no data came.
+                            if (ElapsedMs(Math.Max(_lastDataTicks, _lastKickTicks)) > _cfg.QuietKickMs)
                             {
                                 Program.Prime(_sp, _cfg);
-                                _lastDataTicks = DateTime.UtcNow.Ticks;
+                                _lastKickTicks = DateTime.UtcNow.Ticks;
                             }
                             Thread.Sleep(5);
                         }
@@ -414,7 +419,9 @@ namespace ObdeNex.Scale
             private void FakeLoop()
             {
                 var rng = new Random();
-                while (_running)
+                // The fake stream ends with its reader, so a replacement reader's stream is the
+                // only one.
+                while (_running && IsAlive)
                 {
                     double t = Math.Round(rng.NextDouble() * 5.0 + 0.1, 3);
                     _tcp.SendLine(t.ToString(CultureInfo.InvariantCulture));
@@ -563,15 +570,22 @@ namespace ObdeNex.Scale
                             PropertyNameCaseInsensitive = true
                         });
                         // The deserializer leaves unset values at their type defaults. A file
-                        // without BaudRates or Frames makes PortProfilesFor throw during a scan,
+                        // without BaudRates or Frames takes the default lists for the scan,
                         // and one with zero timings gives an 800 ms sniff only if that value is
                         // set.
-                        if (cfg != null) { cfg.PostInit(); return cfg; }
+                        if (cfg != null)
+                        {
+                            cfg.BaudRates = cfg.BaudRates ?? CreateDefault().BaudRates;
+                            cfg.Frames = cfg.Frames ?? CreateDefault().Frames;
+                            cfg.PostInit(); return cfg;
+                        }
                     }
                 }
-                catch { }
+                catch (Exception ex) { Console.WriteLine(ex.Message); }
+                // The defaults are written only when the file is missing; a file that fails to
+                // load is kept for the user to mend, and the defaults serve this run.
                 Program.Config def = CreateDefault();
-                def.Save(path);
+                if (!File.Exists(path)) def.Save(path);
                 return def;
             }
 
@@ -649,7 +663,7 @@ namespace ObdeNex.Scale
                 // The patterns are joined as "(p1)|(p2)", so the first alternative that matches at
                 // the earliest position wins. Each pattern must be valid on its own, or the Regex
                 // constructor throws; from LoadOrCreateDefault that exception leads to the default
-                // config overwriting the file.
+                // config in memory, with the file left as it is.
                 string combined = string.Join("|", list.Select(p => "(" + p + ")").ToArray());
                 AnyRegex = new Regex(combined, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant);
             }

@@ -104,5 +104,23 @@ namespace ObdeNex.Scale.Tests
             ReadUntil(reader, "#Teraziye bağlandı.");
             Assert.Matches(@"^\d+(\.\d+)?$", reader.ReadLine());
         }
+
+        [Fact]
+        public void GivesUpOnAPortThatSendsNothing()
+        {
+            scale = Process.Start("socat", $"PTY,link={link}.dev,raw,echo=0 PTY,link={link},raw,echo=0");
+            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            ReadUntil(StartProgram($"--port {link} --dtr off --rts off"), "#Terazi bulunamadı.");
+        }
+
+        [Fact]
+        public void KeepsAConfigWithATypoAndRunsOnTheDefaults()
+        {
+            string config = Path.Combine(dir, "scale_config.json"), typo = "{\"TcpPort\": 7002,, \"DebugFake\": false}";
+            File.WriteAllText(config, typo);
+            StartScale("1.250");
+            ReadUntil(StartProgram($"--port {link} --dtr off --rts off"), "1.25");
+            Assert.Equal(typo, File.ReadAllText(config));
+        }
     }
 }
