@@ -73,7 +73,7 @@ namespace ObdeNex.CashRegister.Hugin
             {
                 cashRegister = new CashRegister();
             }
-            Config.logAsync("Yazarkasaya bağlantı kuruluyor. "+ cashRegister.connection.ipAddress);
+            Config.logAsync("Yazarkasaya bağlantı kuruluyor. "+ cashRegister.connection?.ipAddress);
 
             try
             {
@@ -104,7 +104,7 @@ namespace ObdeNex.CashRegister.Hugin
                 {
                     Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
                 }
-               
+                Config.set(cashRegister);
 
             }
             catch (System.Exception e)
@@ -131,7 +131,7 @@ namespace ObdeNex.CashRegister.Hugin
             if (cashRegister != null)
             {
 
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:"+ cashRegister.connection.ipAddress);
+                Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:"+ cashRegister.connection?.ipAddress);
                 try
                 {
                     cashRegister.isConnected = false;
@@ -219,6 +219,10 @@ namespace ObdeNex.CashRegister.Hugin
         {
             ApiResult apiResult = new ApiResult();
             CashRegister cashRegister = Config.get();
+            if (cashRegister == null)
+            {
+                cashRegister = new CashRegister();
+            }
             cashRegister.connection = null;
             Program.cashRegisterProviderFactory = null;
             apiResult.result = true;
@@ -452,6 +456,11 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterPaymentItem(PaymentItem paymentItems)
         {
             ApiResult apiResult = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
 
             return Program.cashRegisterProviderFactory.PaymentItem(paymentItems); ;
         }
@@ -466,6 +475,11 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterCancelPaymentItem(int paymentSequenceNo, string order_id)
         {
             ApiResult apiResult = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
             return Program.cashRegisterProviderFactory.CancelPaymentItem(paymentSequenceNo, order_id);
         }
         [EnableCors(
@@ -479,6 +493,11 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
         {
             ApiResult apiResult = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
 
             return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id); ;
         }
@@ -495,6 +514,11 @@ namespace ObdeNex.CashRegister.Hugin
             ApiResult apiResult = new ApiResult();
             CashRegister cashRegister = Config.get();
             CashRegister_Connection();
+            if (cashRegister == null || Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
             string[] remarks = new string[0];
             return Program.cashRegisterProviderFactory.CloseReceipt(remarks, cashRegister.order_id); ;
         }
@@ -509,6 +533,11 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterIdleStatus()
         {
             ApiResult apiResult = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
 
             return Program.cashRegisterProviderFactory.IdleStatus();
         }
@@ -558,13 +587,13 @@ namespace ObdeNex.CashRegister.Hugin
             ApiResult apiResult = new ApiResult();
             CashRegister cashRegister = Config.get();
 
-            if(cashRegister.connection.providerID == CashRegisterProvider.Hugin)
+            if(cashRegister?.connection?.providerID == CashRegisterProvider.Hugin)
             {
                 apiResult.result = "true";
                 return apiResult;
             }
 
-            if (cashRegister == null || cashRegister.connection.providerID == CashRegisterProvider.Hugin)
+            if (cashRegister?.connection == null || cashRegister.connection.providerID == CashRegisterProvider.Hugin)
             {
                 return apiResult;
             }

@@ -39,7 +39,7 @@ namespace ObdeNex.CashRegister.Hugin
         }
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
-            e.Cancel = true; WindowState = FormWindowState.Minimized; this.Hide();
+            if (e.CloseReason == CloseReason.UserClosing) { e.Cancel = true; WindowState = FormWindowState.Minimized; this.Hide(); }
         }
         private void MainWindow_Load(object sender, EventArgs e)
         {
@@ -75,6 +75,11 @@ namespace ObdeNex.CashRegister.Hugin
         }
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                MessageBox.Show("Bağlı cihaz bulunamadı.");
+                return;
+            }
             List<string> credits =(List<string>)Program.cashRegisterProviderFactory.GetCredits().result;
             logs.Text += System.Environment.NewLine + "KREDİ TANIMLARI";
             foreach(string credit in credits)
@@ -93,6 +98,11 @@ namespace ObdeNex.CashRegister.Hugin
         }
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                MessageBox.Show("Bağlı cihaz bulunamadı. Parametreler yüklenemedi.");
+                return;
+            }
             ApiResult apiResult = Program.cashRegisterProviderFactory.ZReport();
             apiResult = Program.cashRegisterProviderFactory.SetDefaultConfig();
             if (apiResult.valid.Count > 0)
@@ -201,6 +211,7 @@ namespace ObdeNex.CashRegister.Hugin
             this.Text = "ObdeNex Hugin Yazarkasa";
             this.TopMost = true;
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainWindow_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainWindow_FormClosed);
             this.Load += new System.EventHandler(this.MainWindow_Load);
             this.Shown += new System.EventHandler(this.MainForm_Shown);

@@ -93,6 +93,7 @@ public class HuginProgramTests : IDisposable
         Assert.True((bool)Get("CashRegisterDisConnection")["result"]);
         Assert.Null(Program.cashRegisterProviderFactory);
         Assert.Null(Config.get().connection);
+        Assert.NotEmpty(Post("CashRegisterProductItem", new[] { new { name = "çay", quantity = 1, price = 7.5m, dept_id = 0, product_id = 1 } })["valid"]);
     }
 
     [Fact]
@@ -175,6 +176,25 @@ public class HuginProgramTests : IDisposable
             Assert.Contains("KREDİ TANIMLARI" + Environment.NewLine + "CARISATIS", text);
             Assert.Contains("DEPARTMAN TANIMLARI" + Environment.NewLine + "GIDA      |2         |0         |%0", text);
         }
+    }
+
+    [Fact]
+    public void ClosingTheWindowHidesItAndExitStillEndsIt()
+    {
+        bool hidden = false, ended = false;
+        var thread = new Thread(() =>
+        {
+            var window = new MainWindow(server);
+            window.Show();
+            window.Close();
+            hidden = !window.IsDisposed && !window.Visible;
+            if (hidden) Click(window, "Exit");
+            ended = window.IsDisposed;
+        });
+        thread.Start();
+        thread.Join();
+        Assert.True(hidden);
+        Assert.True(ended);
     }
 
     [Fact]
