@@ -73,6 +73,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 cashRegisterConfig = new CashRegisterInterface.Conf.CashRegister();
             }
+            cashRegisterConfig.connection = connection ?? cashRegisterConfig.connection;
 
             Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegisterConfig.connection.ipAddress);
 
@@ -215,7 +216,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             CashRegisterInterface.Conf.CashRegister cashRegister = Config.get();
 
-            cashRegister.connection = null;
+            if (cashRegister != null) cashRegister.connection = null;
 
             Program.cashRegisterProviderFactory = null;
 
@@ -500,8 +501,14 @@ namespace ObdeNex.CashRegister.PrinoNo
         [HttpPost]
         public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
         {
-          
-            return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
+            ApiResult apiResult = new ApiResult();
+
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
+            return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt?.remarks, closeReceipt?.order_id);
         }
 
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-PrinoNo")]
@@ -513,8 +520,13 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             CashRegisterInterface.Conf.CashRegister cashRegister = Config.get();
 
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
             string[] remarks = new string[0];
-            return Program.cashRegisterProviderFactory.CloseReceipt(remarks, cashRegister.order_id);
+            return Program.cashRegisterProviderFactory.CloseReceipt(remarks, cashRegister?.order_id);
         }
 
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-PrinoNo")]
@@ -524,6 +536,11 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult apiResult = new ApiResult();
 
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                apiResult.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
+                return apiResult;
+            }
             return Program.cashRegisterProviderFactory.IdleStatus();
         }
         #endregion 
@@ -567,13 +584,13 @@ namespace ObdeNex.CashRegister.PrinoNo
             ApiResult apiResult = new ApiResult();
             CashRegisterInterface.Conf.CashRegister cashRegister = Config.get();
 
-            if (cashRegister.connection.providerID == CashRegisterProvider.PrinoNo)
+            if (cashRegister?.connection?.providerID == CashRegisterProvider.PrinoNo)
             {
                 apiResult.result = "true";
                 return apiResult;
             }
 
-            if (cashRegister == null || cashRegister.connection.providerID == CashRegisterProvider.PrinoNo)
+            if (cashRegister?.connection == null || cashRegister.connection.providerID == CashRegisterProvider.PrinoNo)
             {
                 return apiResult;
             }

@@ -39,6 +39,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (e.CloseReason != CloseReason.UserClosing) return;
             e.Cancel = true;
             this.WindowState = FormWindowState.Minimized;
             this.Hide();
@@ -64,7 +65,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void MainWindow_FormClosed(object sender, FormClosedEventArgs e)
         {
-            Program.cashRegisterProviderFactory.DisConnection();
+            Program.cashRegisterProviderFactory?.DisConnection();
             api_server.Dispose();
             Application.Exit();
         }
@@ -72,7 +73,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         private void Exit_Click(object sender, EventArgs e)
         {
             api_server.Dispose();
-            Program.cashRegisterProviderFactory.DisConnection();
+            Program.cashRegisterProviderFactory?.DisConnection();
             Application.Exit();
         }
 
@@ -215,6 +216,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             this.Text = "ObdeNex PrinoNo Yazarkasa";
             this.TopMost = true;
             this.WindowState = FormWindowState.Minimized;
+            this.FormClosing += new FormClosingEventHandler(this.MainWindow_FormClosing);
             this.FormClosed += new FormClosedEventHandler(this.MainWindow_FormClosed);
             this.Load += new EventHandler(this.MainWindow_Load);
             this.Shown += new EventHandler(this.MainForm_Shown);

@@ -81,13 +81,15 @@ public class PrinoNoProgramTests : IDisposable
     [Fact]
     public void ConnectionReConnectionAndDisConnection()
     {
-        Assert.Empty(Call("CashRegisterConnection", new Connection()).valid);
+        Assert.Empty(Call("CashRegisterConnection", new Connection { providerID = CashRegisterProvider.PrinoNo, ipAddress = "127.0.0.1", port = 5001, terminalID = "2" }).valid);
         Assert.Equal("Ödeme başarılı!", CloseMessageBox());
         Assert.Empty(Call("CashRegisterReConnection").valid);
         Assert.Equal("Ödeme başarılı!", CloseMessageBox());
         Assert.True(Config.get().isConnected);
+        Assert.Equal(5001, Config.get().connection.port);
         Assert.Equal(true, Call("CashRegisterDisConnection").result);
         Assert.Null(Config.get().connection);
+        Assert.Empty(new ApiServiceController().CashRegister_Connection().valid);
     }
 
     [Fact]
@@ -156,21 +158,24 @@ public class PrinoNoProgramTests : IDisposable
         }
     }
 
-    // Exit is clicked on the loop's own thread once the window is shown. On any other thread (Mono's
-    // Invoke runs inline until the handle's thread is set) Application.Exit posts its quit to the
-    // thread that first used WinForms, a message box's pool thread, and the loop never ends.
+    // The close button only hides the window. Exit is clicked on the loop's own thread once the
+    // window is shown. On any other thread (Mono's Invoke runs inline until the handle's thread is
+    // set) Application.Exit posts its quit to the thread that first used WinForms, a message box's
+    // pool thread, and the loop never ends.
     [Fact]
     public void ExitStopsTheApiAndEndsTheLoop()
     {
+        bool kept = false;
         var ui = new Thread(() =>
         {
             var window = new MainWindow(server);
-            window.Shown += (s, e) => window.BeginInvoke((Action)(() => Click(window, "Exit")));
+            window.Shown += (s, e) => window.BeginInvoke((Action)(() => { window.Close(); kept = !window.IsDisposed; Click(window, "Exit"); }));
             Application.Run(window);
         });
         ui.SetApartmentState(ApartmentState.STA);
         ui.Start();
         Assert.True(ui.Join(5000));
+        Assert.True(kept);
         Assert.ThrowsAny<Exception>(() => Call("health_check"));
     }
 }
