@@ -64,6 +64,12 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 cashRegister = new CashRegister();
             }
+            if (connection != null && connection.ipAddress != null) { cashRegister.connection = connection; }
+            if (cashRegister.connection == null)
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return result;
+            }
             Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
             try
             {
@@ -109,7 +115,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
 
             CashRegister cashRegister = Config.get();
-            if (cashRegister != null)
+            if (cashRegister != null && cashRegister.connection != null)
             {
                 Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegister.connection.ipAddress);
                 try
@@ -148,6 +154,10 @@ namespace ObdeNex.CashRegister.Ingenico
                     result.valid.Add(new Validation() { value = "ERROR / CashRegisterReConnection :" + ex.Message });
                 }
             }
+            else
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+            }
             return result;
         }
         [RouteAttribute("CashRegisterUpdateParameter")]
@@ -184,6 +194,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
 
             CashRegister cashRegister = Config.get();
+            if (cashRegister == null) { cashRegister = new CashRegister(); }
             cashRegister.connection = null;
             Program.cashRegisterProviderFactory = null;
             result.result = true;
@@ -418,6 +429,12 @@ namespace ObdeNex.CashRegister.Ingenico
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
         {
+            ApiResult result = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return result;
+            }
             return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
         }
         [RouteAttribute("CashRegisterCloseLastReceipt")]
@@ -426,6 +443,11 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterCloseLastReceipt()
         {
             ApiResult result = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return result;
+            }
             CashRegister config = Config.get();
             return Program.cashRegisterProviderFactory.CloseReceipt(new string[0], config.order_id);
         }
@@ -435,6 +457,11 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterIdleStatus()
         {
             ApiResult result = new ApiResult();
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
+                return result;
+            }
             return Program.cashRegisterProviderFactory.IdleStatus();
         }
         [RouteAttribute("health_check")]
@@ -470,13 +497,13 @@ namespace ObdeNex.CashRegister.Ingenico
         {
             ApiResult result = new ApiResult();
             CashRegister cashRegister = Config.get();
-            if (cashRegister != null && cashRegister.connection.providerID == CashRegisterProvider.GMP)
+            if (cashRegister != null && cashRegister.connection != null && cashRegister.connection.providerID == CashRegisterProvider.GMP)
             {
                 result.result = "true";
                 return result;
             }
 
-            if (cashRegister == null) { return result; }
+            if (cashRegister == null || cashRegister.connection == null) { return result; }
             if (cashRegister.connection.providerID == CashRegisterProvider.GMP)
             {
                 return result;

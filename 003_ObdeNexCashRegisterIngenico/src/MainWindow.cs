@@ -44,7 +44,7 @@ namespace ObdeNex.CashRegister.Ingenico
 
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
-            e.Cancel = true;
+            e.Cancel = e.CloseReason == CloseReason.UserClosing;
             WindowState = FormWindowState.Minimized;
             this.Hide();//simge durumuna küçültünce görev çubuğunda gözükmemesi için
         }
@@ -208,6 +208,7 @@ namespace ObdeNex.CashRegister.Ingenico
             this.Text = "ObdeNex Ingenico Yazarkasa";
             this.TopMost = true;
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainWindow_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainWindow_FormClosed);
             this.Load += new System.EventHandler(this.MainWindow_Load);
             this.Shown += new System.EventHandler(this.MainForm_Shown);

@@ -94,6 +94,23 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
             Assert.True((bool)Get("CashRegisterDisConnection")["result"]);
             Assert.Null(Config.get().connection);
             Assert.Null(Program.cashRegisterProviderFactory);
+            Assert.Equal("Bağlı cihaz bulunamadı.", Error(Get("CashRegisterReConnection")));
+            Assert.Equal("Bağlı cihaz bulunamadı.", Error(Post("CashRegisterConnection", new Connection())));
+            Assert.Empty(Post("CashRegisterConnection", new Connection { providerID = CashRegisterProvider.GMP, ipAddress = "127.0.0.1", port = 7500, terminalID = "TERM02" })["valid"]);
+            Assert.Equal("TERM02", Config.get().connection.terminalID);
+        }
+
+        [Fact]
+        public void ClosingTheWindowHidesItAndKeepsTheApi()
+        {
+            using (MainWindow window = new MainWindow(server))
+            {
+                window.Show();
+                window.Close();
+                Assert.False(window.IsDisposed);
+                Assert.False(window.Visible);
+            }
+            Assert.Equal(200, (int)Get("health_check")["status"]);
         }
 
         [Fact]
