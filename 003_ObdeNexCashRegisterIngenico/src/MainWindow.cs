@@ -87,6 +87,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı.");
+                return;
+            }
             ApiResult result = Program.cashRegisterProviderFactory.GetDepartments();
             if (result.valid.Count == 0)
             {
@@ -105,6 +110,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı. Parametreler yüklenemedi.");
+                return;
+            }
             ApiResult result = Program.cashRegisterProviderFactory.SetDefaultConfig();
             if (result.valid.Count > 0)
             {

@@ -73,7 +73,12 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 cashRegisterConfig = new CashRegisterInterface.Conf.CashRegister();
             }
-            cashRegisterConfig.connection = connection ?? cashRegisterConfig.connection;
+            if (connection != null && connection.ipAddress != null) { cashRegisterConfig.connection = connection; }
+            if (cashRegisterConfig.connection == null)
+            {
+                result.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
+                return result;
+            }
 
             Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegisterConfig.connection.ipAddress);
 
@@ -125,7 +130,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             ApiResult result = new ApiResult();
             var cashRegisterConfig = Config.get();
 
-            if (cashRegisterConfig != null)
+            if (cashRegisterConfig != null && cashRegisterConfig.connection != null)
             {
                 Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegisterConfig.connection.ipAddress);
 
@@ -165,6 +170,10 @@ namespace ObdeNex.CashRegister.PrinoNo
                 {
                     result.valid.Add(new Validation { value = "ERROR / CashRegisterReConnection :" + err.Message });
                 }
+            }
+            else
+            {
+                result.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
             }
 
             return result;

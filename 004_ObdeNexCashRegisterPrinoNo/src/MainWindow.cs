@@ -90,6 +90,11 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı.");
+                return;
+            }
             ApiResult result = Program.cashRegisterProviderFactory.GetDepartments();
             if (result.valid.Count == 0)
             {
@@ -108,6 +113,11 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
+            if (Program.cashRegisterProviderFactory == null)
+            {
+                System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı. Parametreler yüklenemedi.");
+                return;
+            }
             ApiResult result = Program.cashRegisterProviderFactory.SetDefaultConfig();
             if (result.valid.Count > 0)
             {
