@@ -44,7 +44,8 @@ namespace ObdeNex.CashRegister.Ingenico
 
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
-            e.Cancel = e.CloseReason == CloseReason.UserClosing;
+            if (e.CloseReason != CloseReason.UserClosing) return;
+            e.Cancel = true;
             WindowState = FormWindowState.Minimized;
             this.Hide();//simge durumuna küçültünce görev çubuğunda gözükmemesi için
         }
