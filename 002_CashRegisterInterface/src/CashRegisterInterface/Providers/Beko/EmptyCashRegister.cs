@@ -54,8 +54,8 @@ namespace CashRegisterInterface.Providers.Beko
                 {
                     try
                     {
-                        // A payload that fails to parse, or parses to null, ends in the catch. It
-                        // only prints "ERROR" and shows no message.
+                        // A payload that fails to parse, or parses to null, ends in the catch,
+                        // which prints "ERROR" and tells the user the payment info was unreadable.
                         ReceiptInfo receiptInfo = JsonConvert.DeserializeObject<ReceiptInfo>(serialIn);
                         String result = "";
                         if (receiptInfo.status == 0)
@@ -71,6 +71,7 @@ namespace CashRegisterInterface.Providers.Beko
                     catch
                     {
                         Console.WriteLine("ERROR");
+                        MessageBox.Show("Ödeme bilgisi okunamadı", "Ödeme bilgisi alındı", MessageBoxButtons.OK);
                     }
                 }
 
