@@ -3,19 +3,19 @@ using System.Runtime.InteropServices;
 namespace Prinono
 {
     /// <summary>
-    /// ECR'den toplu satıĹź giriĹźi vb yaparken kullanılacak toplu satıĹź eşyaları bilgisini taşıyan struct'ımız
+    /// ECR'den toplu satış girişi vb yaparken kullanılacak toplu satış eşyaları bilgisini taşıyan struct'ımız
     /// </summary>
     public struct PrinonoEcrMultipleSaleItems
     {
         public const ushort MAX_SALE_ITEM_COUNT = 10;
 
         /// <summary>
-        /// ECR'deki toplu satıĹź adeti bilgisini taşır.
+        /// ECR'deki toplu satış adeti bilgisini taşır.
         /// </summary>
         public ushort count;
 
         /// <summary>
-        /// ECR'deki toplu satıĹź satırları
+        /// ECR'deki toplu satış satırları
         /// </summary>
         public PrinonoEcrSaleItem[] items;
 
@@ -31,14 +31,14 @@ namespace Prinono
     }
 
     /// <summary>
-    /// ECR Total giriĹźinde diğer ödeme tĂĽrleri bilgisini taşıyan struct
+    /// ECR Total girişinde diğer ödeme türleri bilgisini taşıyan struct
     /// </summary>
     public struct PrinonoEcrPaymentOther
     {
         public const ushort MAX_PAYMENT_COUNT = 8;
 
         /// <summary>
-        /// Ödeme tĂĽrĂĽ
+        /// Ödeme türü
         /// </summary>
         public PaymentType type;
         
@@ -76,28 +76,28 @@ namespace Prinono
     }
 
     /// <summary>
-    /// Satıĺź satırı bilgisini taşıyan struct.
+    /// Satış satırı bilgisini taşıyan struct.
     /// </summary>
     public struct PrinonoEcrSaleItem
     {
         /// <summary>
-        /// SatıĹź fiyatı. 1TL için 100 girin
+        /// Satış fiyatı. 1TL için 100 girin
         /// </summary>
         public ulong unitPrice;
 
         /// <summary>
-        /// SatıĹź miktarı. 1 adet için 100 girin. Unit=Uncertain ise miktar 1000 olarak kabul edilir
+        /// Satış miktarı. 1 adet için 100 girin. Unit=Uncertain ise miktar 1000 olarak kabul edilir
         /// </summary>
         public uint multiplier;
 
         /// <summary>
-        /// Ă–deme/SatıĹź indirim oranı. Binde olarak kabul edilir. 
-        /// Ă–rneğin +1/2 oranını -%50 olarak 500 şeklinde belirtmelisiniz.
+        /// Ödeme/Satış indirim oranı. Binde olarak kabul edilir. 
+        /// Örneğin +1/2 oranını -%50 olarak 500 şeklinde belirtmelisiniz.
         /// </summary>
         public int discountRate;
 
         /// <summary>
-        /// Ă–deme/SatıĹź indirim tutarı.
+        /// Ödeme/Satış indirim tutarı.
         /// </summary>
         public ulong discountAmount;
 
@@ -166,7 +166,7 @@ namespace Prinono
         public ulong creditCardPaymentAmount;
 
         /// <summary>
-        /// SatıĹź adeti bilgisi
+        /// Satış adeti bilgisi
         /// </summary>
         public uint itemCount;
 

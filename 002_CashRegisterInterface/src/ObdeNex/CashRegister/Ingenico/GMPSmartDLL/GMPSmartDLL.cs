@@ -47,8 +47,8 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
     public enum ECurrency
     {
         CURRENCY_NONE = 0x00,
-        CURRENCY_TL = 949,              // Turk LirasÄ±
-        CURRENCY_DOLAR = 840,           // Amerikan DolarÄ±
+        CURRENCY_TL = 949,              // Turk Lirası
+        CURRENCY_DOLAR = 840,           // Amerikan Doları
         CURRENCY_EU = 978,              // Euro
         CURRENCY_GPR = 826,             // Ingiliz Sterlini
     };
@@ -98,7 +98,7 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
         ITEM_GRAM = 3,                         // Miktar birimi gram.
         ITEM_LITRE = 4,                        // Miktar birimi litre.
 
-        ITEM_DUZINE = 11,                      // Miktar birimi dÃ¼zine.
+        ITEM_DUZINE = 11,                      // Miktar birimi düzine.
         ITEM_DEMET = 12,                       // Miktar birimi demet.
         ITEM_KASA = 13,                        // Miktar birimi kasa.
         ITEM_BAG = 14,                         // Miktar birimi torba.
@@ -124,17 +124,17 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
         ITEM_YARD = 61,                        // Miktar birimi yard.
         ITEM_MIL = 62,                         // Miktar birimi mil.
 
-        ITEM_METREKUP = 71,                    // Miktar birimi metrekÃ¼p.
-        ITEM_DESIMETREKUP = 72,                // Miktar birimi desimetrekÃ¼p.
-        ITEM_SANTIMETREKUP = 73,               // Miktar birimi santimetrekÃ¼p.
-        ITEM_MILIMETREKUP = 74,                // Miktar birimi milimetrekÃ¼p.
+        ITEM_METREKUP = 71,                    // Miktar birimi metreküp.
+        ITEM_DESIMETREKUP = 72,                // Miktar birimi desimetreküp.
+        ITEM_SANTIMETREKUP = 73,               // Miktar birimi santimetreküp.
+        ITEM_MILIMETREKUP = 74,                // Miktar birimi milimetreküp.
         ITEM_DEKALITRE = 75,                   // Miktar birimi dekalitre.
         ITEM_HEKTOLITRE = 76,                  // Miktar birimi hektolitre.
         ITEM_KILOLITRE = 77,                   // Miktar birimi kilolitre.
         ITEM_DESILITRE = 78,                   // Miktar birimi desilitre.
         ITEM_SANTILITRE = 79,                  // Miktar birimi santilitre.
         ITEM_MILILITRE = 80,                   // Miktar birimi mililitre.
-        ITEM_INCKUP = 81,                      // Miktar birimi incKÃ¼p.
+        ITEM_INCKUP = 81,                      // Miktar birimi incKüp.
         ITEM_GALLON = 82,                      // Miktar birimi gallon.
         ITEM_BUSHEL = 83,                      // Miktar birimi bushel.
 
@@ -177,11 +177,11 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
     /// </summary>
     public enum ETransactionFiscalType
     {
-        TRANSACTION_FISCAL_TYPE_SALE = 0,                   // FiÅŸ hareketi.
-        TRANSACTION_FISCAL_TYPE_REFUND = 1,                 // Ä°ade hareketi.
-        TRANSACTION_FISCAL_TYPE_VOID = 2,                   // Ä°ptal hareketi.
+        TRANSACTION_FISCAL_TYPE_SALE = 0,                   // Fiş hareketi.
+        TRANSACTION_FISCAL_TYPE_REFUND = 1,                 // İade hareketi.
+        TRANSACTION_FISCAL_TYPE_VOID = 2,                   // İptal hareketi.
         TRANSACTION_FISCAL_TYPE_NON_FISCAL_SALE = 3,        // Mali olmayan hareket.
-        TRANSACTION_FISCAL_TYPE_INFO = 4                    // Bilgi iÃ§erir.
+        TRANSACTION_FISCAL_TYPE_INFO = 4                    // Bilgi içerir.
     };
 
     /// <summary>
