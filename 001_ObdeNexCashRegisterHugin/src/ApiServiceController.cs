@@ -29,15 +29,15 @@ namespace ObdeNex.CashRegister.Hugin
             ApiResult apiResult = new ApiResult();
             Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
 
-            if (Program.cashRegisterProviderFactory != null)
+            if (Program.cashRegisterProvider != null)
             {
                 try
                 {
-                    apiResult = Program.cashRegisterProviderFactory.Header(header);
+                    apiResult = Program.cashRegisterProvider.Header(header);
 
                     if (apiResult.valid.Count == 0)
                     {
-                        apiResult = Program.cashRegisterProviderFactory.sale_info();
+                        apiResult = Program.cashRegisterProvider.sale_info();
                     }
 
                 }
@@ -78,8 +78,8 @@ namespace ObdeNex.CashRegister.Hugin
             try
             {
                 cashRegister.isConnected = false;
-                Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
-                apiResult = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
+                apiResult = Program.cashRegisterProvider.Connection(cashRegister.connection);
 
 
                 if (cashRegister == null)
@@ -135,8 +135,8 @@ namespace ObdeNex.CashRegister.Hugin
                 try
                 {
                     cashRegister.isConnected = false;
-                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
-                    apiResult = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
+                    apiResult = Program.cashRegisterProvider.Connection(cashRegister.connection);
 
 
                     if (cashRegister == null)
@@ -187,11 +187,11 @@ namespace ObdeNex.CashRegister.Hugin
 
             ApiResult apiResult = new ApiResult();
             Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
-            if (Program.cashRegisterProviderFactory != null)
+            if (Program.cashRegisterProvider != null)
             {
                 try
                 {
-                    apiResult = Program.cashRegisterProviderFactory.SetDefaultConfig();
+                    apiResult = Program.cashRegisterProvider.SetDefaultConfig();
                 }
                 catch (System.Exception e)
                 {
@@ -224,7 +224,7 @@ namespace ObdeNex.CashRegister.Hugin
                 cashRegister = new CashRegister();
             }
             cashRegister.connection = null;
-            Program.cashRegisterProviderFactory = null;
+            Program.cashRegisterProvider = null;
             apiResult.result = true;
             Config.set(cashRegister);
             Config.logAsync("Yazarkasaya bağlantısı kesildi");
@@ -246,7 +246,7 @@ namespace ObdeNex.CashRegister.Hugin
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.VoidReceipt(order_id);
+                apiResult = Program.cashRegisterProvider.VoidReceipt(order_id);
             }
             catch (System.Exception e)
             {
@@ -273,14 +273,14 @@ namespace ObdeNex.CashRegister.Hugin
                 {
                     if (apiResult.valid.Count == 0)
                     {
-                        apiResult = Program.cashRegisterProviderFactory.CancelPaymentItem(i, cashRegister.order_id);
+                        apiResult = Program.cashRegisterProvider.CancelPaymentItem(i, cashRegister.order_id);
                     }
                     else 
                     {
                         break;  
                     }
                 }
-                apiResult = Program.cashRegisterProviderFactory.VoidReceipt(cashRegister.order_id);
+                apiResult = Program.cashRegisterProvider.VoidReceipt(cashRegister.order_id);
 
                 if (apiResult.valid.Count == 0)
                 {
@@ -313,7 +313,7 @@ namespace ObdeNex.CashRegister.Hugin
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.XReport();
+                apiResult = Program.cashRegisterProvider.XReport();
             }
             catch (System.Exception e)
             {
@@ -337,7 +337,7 @@ namespace ObdeNex.CashRegister.Hugin
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.GetSale();
+                apiResult = Program.cashRegisterProvider.GetSale();
             }
             catch (System.Exception e)
             {
@@ -362,7 +362,7 @@ namespace ObdeNex.CashRegister.Hugin
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.ZReport();
+                apiResult = Program.cashRegisterProvider.ZReport();
             }
             catch (System.Exception e)
             {
@@ -386,7 +386,7 @@ namespace ObdeNex.CashRegister.Hugin
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.PeriodicDateReport(periodicDateReport);
+                apiResult = Program.cashRegisterProvider.PeriodicDateReport(periodicDateReport);
             }
             catch (System.Exception e)
             {
@@ -410,7 +410,7 @@ namespace ObdeNex.CashRegister.Hugin
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.Sale(sales);
+                apiResult = Program.cashRegisterProvider.Sale(sales);
             }
             catch (System.Exception e)
             {
@@ -435,7 +435,7 @@ namespace ObdeNex.CashRegister.Hugin
             CashRegister_Connection();
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.ProductItem(saleItems);
+                apiResult = Program.cashRegisterProvider.ProductItem(saleItems);
             }
             catch (System.Exception e)
             {
@@ -456,13 +456,13 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterPaymentItem(PaymentItem paymentItems)
         {
             ApiResult apiResult = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
 
-            return Program.cashRegisterProviderFactory.PaymentItem(paymentItems); ;
+            return Program.cashRegisterProvider.PaymentItem(paymentItems); ;
         }
         [EnableCors(
          origins: "*",
@@ -475,12 +475,12 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterCancelPaymentItem(int paymentSequenceNo, string order_id)
         {
             ApiResult apiResult = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
-            return Program.cashRegisterProviderFactory.CancelPaymentItem(paymentSequenceNo, order_id);
+            return Program.cashRegisterProvider.CancelPaymentItem(paymentSequenceNo, order_id);
         }
         [EnableCors(
         origins: "*",
@@ -493,13 +493,13 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
         {
             ApiResult apiResult = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
 
-            return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id); ;
+            return Program.cashRegisterProvider.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id); ;
         }
         [EnableCors(
         origins: "*",
@@ -514,13 +514,13 @@ namespace ObdeNex.CashRegister.Hugin
             ApiResult apiResult = new ApiResult();
             CashRegister cashRegister = Config.get();
             CashRegister_Connection();
-            if (cashRegister == null || Program.cashRegisterProviderFactory == null)
+            if (cashRegister == null || Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
             string[] remarks = new string[0];
-            return Program.cashRegisterProviderFactory.CloseReceipt(remarks, cashRegister.order_id); ;
+            return Program.cashRegisterProvider.CloseReceipt(remarks, cashRegister.order_id); ;
         }
         [EnableCors(
         origins: "*",
@@ -533,13 +533,13 @@ namespace ObdeNex.CashRegister.Hugin
         public ApiResult CashRegisterIdleStatus()
         {
             ApiResult apiResult = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
 
-            return Program.cashRegisterProviderFactory.IdleStatus();
+            return Program.cashRegisterProvider.IdleStatus();
         }
 
 
@@ -597,19 +597,19 @@ namespace ObdeNex.CashRegister.Hugin
             {
                 return apiResult;
             }
-            if (cashRegister.isConnected == false || Program.cashRegisterProviderFactory == null)
+            if (cashRegister.isConnected == false || Program.cashRegisterProvider == null)
             {
 
                 Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
                 try
                 {
                     cashRegister.isConnected = false;
-                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
                     for ( int i =0 ; i< 4; i++)
                     {
                         if (apiResult.status != System.Net.HttpStatusCode.OK)
                         {
-                            apiResult = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                            apiResult = Program.cashRegisterProvider.Connection(cashRegister.connection);
                         }
                     }
                     

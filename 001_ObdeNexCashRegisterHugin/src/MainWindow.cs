@@ -75,18 +75,18 @@ namespace ObdeNex.CashRegister.Hugin
         }
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 MessageBox.Show("Bağlı cihaz bulunamadı.");
                 return;
             }
-            List<string> credits =(List<string>)Program.cashRegisterProviderFactory.GetCredits().result;
+            List<string> credits =(List<string>)Program.cashRegisterProvider.GetCredits().result;
             logs.Text += System.Environment.NewLine + "KREDİ TANIMLARI";
             foreach(string credit in credits)
             {
                 logs.Text += System.Environment.NewLine + credit;
             }
-            List<string> department = (List<string>)Program.cashRegisterProviderFactory.GetDepartments().result;
+            List<string> department = (List<string>)Program.cashRegisterProvider.GetDepartments().result;
             logs.Text += System.Environment.NewLine+"DEPARTMAN TANIMLARI" ;
             foreach (string departmentName in department)
             {
@@ -98,13 +98,13 @@ namespace ObdeNex.CashRegister.Hugin
         }
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 MessageBox.Show("Bağlı cihaz bulunamadı. Parametreler yüklenemedi.");
                 return;
             }
-            ApiResult apiResult = Program.cashRegisterProviderFactory.ZReport();
-            apiResult = Program.cashRegisterProviderFactory.SetDefaultConfig();
+            ApiResult apiResult = Program.cashRegisterProvider.ZReport();
+            apiResult = Program.cashRegisterProvider.SetDefaultConfig();
             if (apiResult.valid.Count > 0)
             {
                 MessageBox.Show(apiResult.valid[0].value);

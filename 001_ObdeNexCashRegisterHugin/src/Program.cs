@@ -13,7 +13,7 @@ namespace ObdeNex.CashRegister.Hugin
     static class Program
     {
 
-        public static ICashRegisterProvider cashRegisterProviderFactory;
+        public static ICashRegisterProvider cashRegisterProvider;
 
         [STAThread]
         static void Main()
@@ -25,8 +25,8 @@ namespace ObdeNex.CashRegister.Hugin
                 System.Environment.Exit(1);
             }
             CashRegister sys_CashRegister = Config.get();
-            cashRegisterProviderFactory = new CashRegisterProviderFactory(CashRegisterProvider.Hugin).Create();
-            ApiResult  apiResult = Program.cashRegisterProviderFactory.Connection(new Connection()
+            cashRegisterProvider = new CashRegisterProviderFactory(CashRegisterProvider.Hugin).Create();
+            ApiResult  apiResult = Program.cashRegisterProvider.Connection(new Connection()
             {
                 providerID = CashRegisterProvider.Hugin,
                 ipAddress = sys_CashRegister.connection.ipAddress,

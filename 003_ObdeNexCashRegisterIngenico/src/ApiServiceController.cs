@@ -28,16 +28,16 @@ namespace ObdeNex.CashRegister.Ingenico
 
             ApiResult result = new ApiResult();
             Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
-            if (Program.cashRegisterProviderFactory != null)
+            if (Program.cashRegisterProvider != null)
             {
                 try
                 {
 
-                    result = Program.cashRegisterProviderFactory.Header(header);
+                    result = Program.cashRegisterProvider.Header(header);
 
                     if (result.valid.Count == 0)
                     {
-                        result = Program.cashRegisterProviderFactory.sale_info();
+                        result = Program.cashRegisterProvider.sale_info();
                     }
 
                 }
@@ -76,9 +76,9 @@ namespace ObdeNex.CashRegister.Ingenico
 
                 cashRegister.isConnected = false;
 
-                Program.cashRegisterProviderFactory = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                Program.cashRegisterProvider = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
 
-                result = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                result = Program.cashRegisterProvider.Connection(cashRegister.connection);
 
                 if (cashRegister == null) { cashRegister = new CashRegister(); }
                 if (result.valid.Count == 0)
@@ -123,9 +123,9 @@ namespace ObdeNex.CashRegister.Ingenico
 
                     cashRegister.isConnected = false;
 
-                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
 
-                    result = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                    result = Program.cashRegisterProvider.Connection(cashRegister.connection);
 
                     if (cashRegister == null) { cashRegister = new CashRegister(); }
                     cashRegister.connection = cashRegister.connection;
@@ -167,11 +167,11 @@ namespace ObdeNex.CashRegister.Ingenico
         {
             ApiResult result = new ApiResult();
             Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
-            if (Program.cashRegisterProviderFactory != null)
+            if (Program.cashRegisterProvider != null)
             {
                 try
                 {
-                    result = Program.cashRegisterProviderFactory.SetDefaultConfig();
+                    result = Program.cashRegisterProvider.SetDefaultConfig();
                 }
                 catch (Exception ex)
                 {
@@ -196,7 +196,7 @@ namespace ObdeNex.CashRegister.Ingenico
             CashRegister cashRegister = Config.get();
             if (cashRegister == null) { cashRegister = new CashRegister(); }
             cashRegister.connection = null;
-            Program.cashRegisterProviderFactory = null;
+            Program.cashRegisterProvider = null;
             result.result = true;
 
             Config.set(cashRegister);
@@ -214,7 +214,7 @@ namespace ObdeNex.CashRegister.Ingenico
             try
             {
 
-                result = Program.cashRegisterProviderFactory.VoidReceipt(order_id);
+                result = Program.cashRegisterProvider.VoidReceipt(order_id);
             }
             catch (Exception ex)
             {
@@ -237,11 +237,11 @@ namespace ObdeNex.CashRegister.Ingenico
                 {
                     if (result.valid.Count == 0)
                     {
-                        result = Program.cashRegisterProviderFactory.CancelPaymentItem(i, config.order_id);
+                        result = Program.cashRegisterProvider.CancelPaymentItem(i, config.order_id);
                     }
                 }
 
-                result = Program.cashRegisterProviderFactory.VoidReceipt(config.order_id);
+                result = Program.cashRegisterProvider.VoidReceipt(config.order_id);
 
                 if (result.valid.Count == 0)
                 {
@@ -269,7 +269,7 @@ namespace ObdeNex.CashRegister.Ingenico
             Config.logAsync("Yazarkasaya XRaporu alınıyor.");
             try
             {
-                result = Program.cashRegisterProviderFactory.XReport();
+                result = Program.cashRegisterProvider.XReport();
             }
             catch (Exception ex)
             {
@@ -286,7 +286,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.GetSale();
+                result = Program.cashRegisterProvider.GetSale();
             }
             catch (Exception ex)
             {
@@ -304,7 +304,7 @@ namespace ObdeNex.CashRegister.Ingenico
             Config.logAsync("Yazarkasaya ZRaporu alınıyor");
             try
             {
-                result = Program.cashRegisterProviderFactory.ZReport();
+                result = Program.cashRegisterProvider.ZReport();
             }
             catch (Exception ex)
             {
@@ -322,7 +322,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.PeriodicDateReport(periodicDateReport);
+                result = Program.cashRegisterProvider.PeriodicDateReport(periodicDateReport);
             }
             catch (Exception ex)
             {
@@ -339,7 +339,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.Sale(sales);
+                result = Program.cashRegisterProvider.Sale(sales);
             }
             catch (Exception ex)
             {
@@ -357,7 +357,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.ProductItem(saleItems);
+                result = Program.cashRegisterProvider.ProductItem(saleItems);
             }
             catch (Exception ex)
             {
@@ -375,7 +375,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.PaymentItem(paymentItems);
+                result = Program.cashRegisterProvider.PaymentItem(paymentItems);
             }
             catch (Exception ex)
             {
@@ -394,7 +394,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.ReloadTransaction(paymentIndex);
+                result = Program.cashRegisterProvider.ReloadTransaction(paymentIndex);
             }
             catch (Exception ex)
             {
@@ -413,7 +413,7 @@ namespace ObdeNex.CashRegister.Ingenico
             ApiResult result = new ApiResult();
             try
             {
-                result = Program.cashRegisterProviderFactory.CancelPaymentItem(paymentSequenceNo, order_id);
+                result = Program.cashRegisterProvider.CancelPaymentItem(paymentSequenceNo, order_id);
             }
             catch (Exception ex)
             {
@@ -430,12 +430,12 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
         {
             ApiResult result = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return result;
             }
-            return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
+            return Program.cashRegisterProvider.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
         }
         [RouteAttribute("CashRegisterCloseLastReceipt")]
         [HttpGet]
@@ -443,13 +443,13 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterCloseLastReceipt()
         {
             ApiResult result = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return result;
             }
             CashRegister config = Config.get();
-            return Program.cashRegisterProviderFactory.CloseReceipt(new string[0], config.order_id);
+            return Program.cashRegisterProvider.CloseReceipt(new string[0], config.order_id);
         }
         [RouteAttribute("CashRegisterIdleStatus")]
         [HttpGet]
@@ -457,12 +457,12 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterIdleStatus()
         {
             ApiResult result = new ApiResult();
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return result;
             }
-            return Program.cashRegisterProviderFactory.IdleStatus();
+            return Program.cashRegisterProvider.IdleStatus();
         }
         [RouteAttribute("health_check")]
         [HttpGet]
@@ -508,7 +508,7 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 return result;
             }
-            if (!cashRegister.isConnected || Program.cashRegisterProviderFactory == null)
+            if (!cashRegister.isConnected || Program.cashRegisterProvider == null)
             {
                 Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
                 try
@@ -516,12 +516,12 @@ namespace ObdeNex.CashRegister.Ingenico
 
                     cashRegister.isConnected = false;
 
-                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
                     for (int i = 0; i < 4; i++)
                     {
                         if (result.status != HttpStatusCode.OK)
                         {
-                            result = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                            result = Program.cashRegisterProvider.Connection(cashRegister.connection);
                         }
                     }
 

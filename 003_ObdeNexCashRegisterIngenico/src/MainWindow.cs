@@ -88,12 +88,12 @@ namespace ObdeNex.CashRegister.Ingenico
 
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı.");
                 return;
             }
-            ApiResult result = Program.cashRegisterProviderFactory.GetDepartments();
+            ApiResult result = Program.cashRegisterProvider.GetDepartments();
             if (result.valid.Count == 0)
             {
                 foreach (string department in ((List<string>)result.result))
@@ -111,12 +111,12 @@ namespace ObdeNex.CashRegister.Ingenico
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı. Parametreler yüklenemedi.");
                 return;
             }
-            ApiResult result = Program.cashRegisterProviderFactory.SetDefaultConfig();
+            ApiResult result = Program.cashRegisterProvider.SetDefaultConfig();
             if (result.valid.Count > 0)
             {
                 System.Windows.Forms.MessageBox.Show(result.valid[0].value);

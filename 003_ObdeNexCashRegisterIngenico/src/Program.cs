@@ -21,7 +21,7 @@ namespace ObdeNex.CashRegister.Ingenico
 
         public static uint CurrentInterface;
 
-        public static ICashRegisterProvider cashRegisterProviderFactory;
+        public static ICashRegisterProvider cashRegisterProvider;
         [STAThread]
         static void Main()
         {
@@ -40,9 +40,9 @@ namespace ObdeNex.CashRegister.Ingenico
 
             File.WriteAllText(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\GMP.XML", str);
 
-            cashRegisterProviderFactory = new CashRegisterProviderFactory(CashRegisterProvider.GMP).Create();
+            cashRegisterProvider = new CashRegisterProviderFactory(CashRegisterProvider.GMP).Create();
 
-            ApiResult result = cashRegisterProviderFactory.Connection(new CashRegisterInterface.Entities.Parameters.Connection()
+            ApiResult result = cashRegisterProvider.Connection(new CashRegisterInterface.Entities.Parameters.Connection()
             {
                 providerID = CashRegisterProvider.GMP,
                 ipAddress = config.connection.ipAddress,

@@ -31,15 +31,15 @@ namespace ObdeNex.CashRegister.PrinoNo
             ApiResult result = new ApiResult();
 
             Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
-            if (Program.cashRegisterProviderFactory != null)
+            if (Program.cashRegisterProvider != null)
             {
                 try
                 {
-                    result = Program.cashRegisterProviderFactory.Header(header);
+                    result = Program.cashRegisterProvider.Header(header);
 
                     if (result.valid.Count == 0)
                     {
-                        result = Program.cashRegisterProviderFactory.sale_info();  
+                        result = Program.cashRegisterProvider.sale_info();  
                     }
                    
                 }
@@ -86,9 +86,9 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 cashRegisterConfig.isConnected = false;
 
-                Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(cashRegisterConfig.connection.providerID).Create();
+                Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegisterConfig.connection.providerID).Create();
 
-                result = Program.cashRegisterProviderFactory.Connection(cashRegisterConfig.connection);
+                result = Program.cashRegisterProvider.Connection(cashRegisterConfig.connection);
 
                 if (cashRegisterConfig == null)
                 {
@@ -138,9 +138,9 @@ namespace ObdeNex.CashRegister.PrinoNo
                 {
                     cashRegisterConfig.isConnected = false;
 
-                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(cashRegisterConfig.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegisterConfig.connection.providerID).Create();
 
-                    result = Program.cashRegisterProviderFactory.Connection(cashRegisterConfig.connection);
+                    result = Program.cashRegisterProvider.Connection(cashRegisterConfig.connection);
 
                     if (cashRegisterConfig == null)
                     {
@@ -192,12 +192,12 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
 
-            if (Program.cashRegisterProviderFactory != null)
+            if (Program.cashRegisterProvider != null)
             {
                 try 
                 {
 
-                    result = Program.cashRegisterProviderFactory.SetDefaultConfig();
+                    result = Program.cashRegisterProvider.SetDefaultConfig();
 
                 }
                 catch (Exception err)
@@ -227,7 +227,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             if (cashRegister != null) cashRegister.connection = null;
 
-            Program.cashRegisterProviderFactory = null;
+            Program.cashRegisterProvider = null;
 
             apiResult.result = true;
 
@@ -254,7 +254,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.VoidReceipt(order_id);
+                apiResult = Program.cashRegisterProvider.VoidReceipt(order_id);
                  
             }
             catch (Exception err)
@@ -281,10 +281,10 @@ namespace ObdeNex.CashRegister.PrinoNo
                 {
                     if (apiResult.valid.Count == 0)
                     {
-                        apiResult = Program.cashRegisterProviderFactory.CancelPaymentItem(i, cashRegister.order_id);
+                        apiResult = Program.cashRegisterProvider.CancelPaymentItem(i, cashRegister.order_id);
                     }
                 }
-                apiResult = Program.cashRegisterProviderFactory.VoidReceipt(cashRegister.order_id);
+                apiResult = Program.cashRegisterProvider.VoidReceipt(cashRegister.order_id);
 
                 if (apiResult.valid.Count == 0) {
                     Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + cashRegister.order_id);
@@ -318,7 +318,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.XReport();
+                apiResult = Program.cashRegisterProvider.XReport();
             }
             catch (Exception err)
             {
@@ -338,7 +338,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.GetSale();
+                apiResult = Program.cashRegisterProvider.GetSale();
                
             }
             catch (Exception err)
@@ -361,7 +361,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.ZReport();
+                apiResult = Program.cashRegisterProvider.ZReport();
             }
             catch (Exception err)
             {
@@ -381,7 +381,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.PeriodicDateReport(periodicDateReport);
+                apiResult = Program.cashRegisterProvider.PeriodicDateReport(periodicDateReport);
             }
             catch (Exception err)
             {
@@ -404,7 +404,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.Sale(sales);
+                apiResult = Program.cashRegisterProvider.Sale(sales);
                 
             }
             catch (Exception err)
@@ -426,7 +426,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.ProductItem(saleItems);
+                apiResult = Program.cashRegisterProvider.ProductItem(saleItems);
                
             }
             catch (Exception err)
@@ -448,7 +448,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.PaymentItem(paymentItems);
+                apiResult = Program.cashRegisterProvider.PaymentItem(paymentItems);
                 
             }
             catch (Exception err)
@@ -470,7 +470,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.ReloadTransaction(paymentIndex);
+                apiResult = Program.cashRegisterProvider.ReloadTransaction(paymentIndex);
                
             }
             catch (Exception err)
@@ -492,7 +492,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             try
             {
-                apiResult = Program.cashRegisterProviderFactory.CancelPaymentItem(paymentSequenceNo, order_id);
+                apiResult = Program.cashRegisterProvider.CancelPaymentItem(paymentSequenceNo, order_id);
               
             }
             catch (Exception err)
@@ -512,12 +512,12 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult apiResult = new ApiResult();
 
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
-            return Program.cashRegisterProviderFactory.CloseReceipt(closeReceipt?.remarks, closeReceipt?.order_id);
+            return Program.cashRegisterProvider.CloseReceipt(closeReceipt?.remarks, closeReceipt?.order_id);
         }
 
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-PrinoNo")]
@@ -529,13 +529,13 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             CashRegisterInterface.Conf.CashRegister cashRegister = Config.get();
 
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
             string[] remarks = new string[0];
-            return Program.cashRegisterProviderFactory.CloseReceipt(remarks, cashRegister?.order_id);
+            return Program.cashRegisterProvider.CloseReceipt(remarks, cashRegister?.order_id);
         }
 
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-PrinoNo")]
@@ -545,12 +545,12 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult apiResult = new ApiResult();
 
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 apiResult.valid.Add(new Validation { value = "Bağlı cihaz bulunamadı." });
                 return apiResult;
             }
-            return Program.cashRegisterProviderFactory.IdleStatus();
+            return Program.cashRegisterProvider.IdleStatus();
         }
         #endregion 
 
@@ -604,7 +604,7 @@ namespace ObdeNex.CashRegister.PrinoNo
                 return apiResult;
             }
 
-            if (cashRegister.isConnected == false || Program.cashRegisterProviderFactory == null)
+            if (cashRegister.isConnected == false || Program.cashRegisterProvider == null)
             {
                 Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
 
@@ -612,14 +612,14 @@ namespace ObdeNex.CashRegister.PrinoNo
                 {
                     cashRegister.isConnected = false;
 
-                    Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
 
                     //Bağlantı kurualmadığında 4 kere deneyecek şekilde düzenlendi.
                     for (int i = 0; i < 4; i++)
                     {
                         if (apiResult.status != HttpStatusCode.OK)
                         {
-                            apiResult = Program.cashRegisterProviderFactory.Connection(cashRegister.connection);
+                            apiResult = Program.cashRegisterProvider.Connection(cashRegister.connection);
                         }
                     }
 

@@ -65,7 +65,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void MainWindow_FormClosed(object sender, FormClosedEventArgs e)
         {
-            Program.cashRegisterProviderFactory?.DisConnection();
+            Program.cashRegisterProvider?.DisConnection();
             api_server.Dispose();
             Application.Exit();
         }
@@ -73,7 +73,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         private void Exit_Click(object sender, EventArgs e)
         {
             api_server.Dispose();
-            Program.cashRegisterProviderFactory?.DisConnection();
+            Program.cashRegisterProvider?.DisConnection();
             Application.Exit();
         }
 
@@ -90,12 +90,12 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı.");
                 return;
             }
-            ApiResult result = Program.cashRegisterProviderFactory.GetDepartments();
+            ApiResult result = Program.cashRegisterProvider.GetDepartments();
             if (result.valid.Count == 0)
             {
                 foreach (var message in (System.Collections.Generic.List<string>)result.result)
@@ -113,12 +113,12 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            if (Program.cashRegisterProviderFactory == null)
+            if (Program.cashRegisterProvider == null)
             {
                 System.Windows.Forms.MessageBox.Show("Bağlı cihaz bulunamadı. Parametreler yüklenemedi.");
                 return;
             }
-            ApiResult result = Program.cashRegisterProviderFactory.SetDefaultConfig();
+            ApiResult result = Program.cashRegisterProvider.SetDefaultConfig();
             if (result.valid.Count > 0)
             {
                 System.Windows.Forms.MessageBox.Show(result.valid[0].value);

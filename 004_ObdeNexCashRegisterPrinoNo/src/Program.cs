@@ -18,7 +18,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         /// <summary>
         /// Yazarkasa cihaz sınıfı
         /// </summary>
-        public static ICashRegisterProvider cashRegisterProviderFactory = null;
+        public static ICashRegisterProvider cashRegisterProvider = null;
 
 
         [STAThread]
@@ -35,8 +35,8 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             CashRegisterInterface.Conf.CashRegister cashRegister = Config.get();
 
-            cashRegisterProviderFactory = new CashRegisterProviderFactory(CashRegisterProvider.PrinoNo).Create();
-            ApiResult connectionResult = cashRegisterProviderFactory.Connection(new Connection
+            cashRegisterProvider = new CashRegisterProviderFactory(CashRegisterProvider.PrinoNo).Create();
+            ApiResult connectionResult = cashRegisterProvider.Connection(new Connection
             {
                 providerID = CashRegisterProvider.PrinoNo,
                 ipAddress = cashRegister.connection.ipAddress,

@@ -30,9 +30,9 @@ public class HuginProgramTests : IDisposable
             is_order_id_control = true,
             cash_register_department_matchs = new List<CashRegisterDepartmentMap> { new CashRegisterDepartmentMap { Name = "GIDA", CashRegisterIndex = 1, CashRegisterVatRateIndex = 2 } }
         });
-        Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(CashRegisterProvider.Hugin).Create();
-        Assert.Empty(Program.cashRegisterProviderFactory.Connection(Config.get().connection).valid);
-        Program.cashRegisterProviderFactory.SetDefaultConfig();
+        Program.cashRegisterProvider = new CashRegisterProviderFactory(CashRegisterProvider.Hugin).Create();
+        Assert.Empty(Program.cashRegisterProvider.Connection(Config.get().connection).valid);
+        Program.cashRegisterProvider.SetDefaultConfig();
         server = WebApp.Start<Startup>(Url);
     }
 
@@ -82,7 +82,7 @@ public class HuginProgramTests : IDisposable
         using (var window = new MainWindow(server)) Assert.Equal("ObdeNex Hugin Yazarkasa", window.Text);
         Assert.Empty(Get("health_check")["valid"]);
         // A register that cannot be reached: Main then says "Hugin Yazarkasaya bağlanılamıyor." and exits.
-        Assert.NotEmpty(Program.cashRegisterProviderFactory.Connection(new Connection { ipAddress = "127.0.0.1", port = 0, terminalID = "7" }).valid);
+        Assert.NotEmpty(Program.cashRegisterProvider.Connection(new Connection { ipAddress = "127.0.0.1", port = 0, terminalID = "7" }).valid);
     }
 
     [Fact]
@@ -91,7 +91,7 @@ public class HuginProgramTests : IDisposable
         Assert.True((bool)Post("CashRegisterConnection", new { })["result"]);
         Assert.True((bool)Get("CashRegisterReConnection")["result"]);
         Assert.True((bool)Get("CashRegisterDisConnection")["result"]);
-        Assert.Null(Program.cashRegisterProviderFactory);
+        Assert.Null(Program.cashRegisterProvider);
         Assert.Null(Config.get().connection);
         Assert.NotEmpty(Post("CashRegisterProductItem", new[] { new { name = "çay", quantity = 1, price = 7.5m, dept_id = 0, product_id = 1 } })["valid"]);
     }

@@ -35,8 +35,8 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
                 is_order_id_control = true
             });
             File.WriteAllText(Path.Combine(Dir, "GMP.XML"), File.ReadAllText(Path.Combine(Dir, "TEMPLATE_GMP.XML")).Replace("#IPADDRESS#", "127.0.0.1").Replace("#PORT#", "7500"));
-            Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(CashRegisterProvider.GMP).Create();
-            Assert.Empty(Program.cashRegisterProviderFactory.Connection(Config.get().connection).valid);
+            Program.cashRegisterProvider = new CashRegisterProviderFactory(CashRegisterProvider.GMP).Create();
+            Assert.Empty(Program.cashRegisterProvider.Connection(Config.get().connection).valid);
             server = server ?? WebApp.Start<Startup>("http://127.0.0.1:9103/");
         }
 
@@ -93,7 +93,7 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
             Assert.True(Config.get().isConnected);
             Assert.True((bool)Get("CashRegisterDisConnection")["result"]);
             Assert.Null(Config.get().connection);
-            Assert.Null(Program.cashRegisterProviderFactory);
+            Assert.Null(Program.cashRegisterProvider);
             Assert.Equal("Bağlı cihaz bulunamadı.", Error(Get("CashRegisterReConnection")));
             Assert.Equal("Bağlı cihaz bulunamadı.", Error(Post("CashRegisterConnection", new Connection())));
             Assert.Empty(Post("CashRegisterConnection", new Connection { providerID = CashRegisterProvider.GMP, ipAddress = "127.0.0.1", port = 7500, terminalID = "TERM02" })["valid"]);

@@ -27,8 +27,8 @@ public class PrinoNoProgramTests : IDisposable
     public PrinoNoProgramTests()
     {
         Config.set(new CashRegister { connection = new Connection { providerID = CashRegisterProvider.PrinoNo, ipAddress = "127.0.0.1", port = 5000, terminalID = "1" }, is_order_id_control = true });
-        Program.cashRegisterProviderFactory = new CashRegisterProviderFactory(CashRegisterProvider.PrinoNo).Create();
-        Assert.Empty(Program.cashRegisterProviderFactory.Connection(Config.get().connection).valid);
+        Program.cashRegisterProvider = new CashRegisterProviderFactory(CashRegisterProvider.PrinoNo).Create();
+        Assert.Empty(Program.cashRegisterProvider.Connection(Config.get().connection).valid);
         started = CloseMessageBox();
         server = WebApp.Start<Startup>(Url);
     }
