@@ -27,7 +27,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
 
             ApiResult apiResult = new ApiResult();
-            Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
+            Config.log("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
 
             if (Program.cashRegisterProvider != null)
             {
@@ -44,7 +44,7 @@ namespace ObdeNex.CashRegister.Hugin
                 catch (System.Exception e)
                 {
                     apiResult.valid.Add(new Validation() { value = e.Message });
-                    Config.logAsync("Yazarkasaya fiş/fatura başlatılırken bir hata alındı. " + e.Message);
+                    Config.log("Yazarkasaya fiş/fatura başlatılırken bir hata alındı. " + e.Message);
                 }
 
             }
@@ -73,7 +73,7 @@ namespace ObdeNex.CashRegister.Hugin
             {
                 cashRegister = new CashRegister();
             }
-            Config.logAsync("Yazarkasaya bağlantı kuruluyor. "+ cashRegister.connection?.ipAddress);
+            Config.log("Yazarkasaya bağlantı kuruluyor. "+ cashRegister.connection?.ipAddress);
 
             try
             {
@@ -98,18 +98,18 @@ namespace ObdeNex.CashRegister.Hugin
 
                 if (cashRegister.isConnected)
                 {
-                    Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                    Config.log("Yazarkasaya bağlantısı kuruldu ");
                 }
                 else
                 {
-                    Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                    Config.log("Yazarkasaya bağlantısı kurulamadı. ");
                 }
                 Config.set(cashRegister);
 
             }
             catch (System.Exception e)
             {
-                Config.logAsync("Yazarkasaya bağlantısında hata. " +e.Message);
+                Config.log("Yazarkasaya bağlantısında hata. " +e.Message);
                 apiResult.valid.Add(new Validation() { value = e.Message });
             }
             return apiResult;
@@ -131,7 +131,7 @@ namespace ObdeNex.CashRegister.Hugin
             if (cashRegister != null)
             {
 
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:"+ cashRegister.connection?.ipAddress);
+                Config.log("Yazarkasaya bağlantı kuruluyor. IP:"+ cashRegister.connection?.ipAddress);
                 try
                 {
                     cashRegister.isConnected = false;
@@ -155,18 +155,18 @@ namespace ObdeNex.CashRegister.Hugin
 
                     if (cashRegister.isConnected)
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                        Config.log("Yazarkasaya bağlantısı kuruldu ");
                     }
                     else
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                        Config.log("Yazarkasaya bağlantısı kurulamadı. ");
                     }
                     Config.set(cashRegister);
 
                 }
                 catch (System.Exception e)
                 {
-                    Config.logAsync("Yazarkasaya bağlantısında hata. " + e.Message);
+                    Config.log("Yazarkasaya bağlantısında hata. " + e.Message);
                     apiResult.valid.Add(new Validation() { value = e.Message });
                 }
             }
@@ -186,7 +186,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
 
             ApiResult apiResult = new ApiResult();
-            Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
+            Config.log("Yazarkasaya parametreleri güncelleniyor. ");
             if (Program.cashRegisterProvider != null)
             {
                 try
@@ -196,7 +196,7 @@ namespace ObdeNex.CashRegister.Hugin
                 catch (System.Exception e)
                 {
                     apiResult.valid.Add(new Validation() { value = e.Message });
-                    Config.logAsync("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + e.Message);
+                    Config.log("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + e.Message);
                 }
 
             }
@@ -227,7 +227,7 @@ namespace ObdeNex.CashRegister.Hugin
             Program.cashRegisterProvider = null;
             apiResult.result = true;
             Config.set(cashRegister);
-            Config.logAsync("Yazarkasaya bağlantısı kesildi");
+            Config.log("Yazarkasaya bağlantısı kesildi");
             return apiResult;
 
         }
@@ -241,7 +241,7 @@ namespace ObdeNex.CashRegister.Hugin
         [HttpGet]
         public ApiResult CashRegisterVoidReceipt(string order_id)
         {
-            Config.logAsync("Yazarkasaya fiş/fatura iptal edildi."+ order_id);
+            Config.log("Yazarkasaya fiş/fatura iptal edildi."+ order_id);
             ApiResult apiResult = new ApiResult();
 
             try
@@ -284,11 +284,11 @@ namespace ObdeNex.CashRegister.Hugin
 
                 if (apiResult.valid.Count == 0)
                 {
-                    Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + cashRegister.order_id);
+                    Config.log("Yazarkasaya fiş/fatura iptal edildi." + cashRegister.order_id);
                 }
                 else
                 {
-                    Config.logAsync("Yazarkasaya fiş/fatura iptal edilemedi." + cashRegister.order_id);
+                    Config.log("Yazarkasaya fiş/fatura iptal edilemedi." + cashRegister.order_id);
                 }
             }
             catch (System.Exception e)
@@ -308,7 +308,7 @@ namespace ObdeNex.CashRegister.Hugin
         [HttpGet]
         public ApiResult CashRegisterXReport()
         {
-            Config.logAsync("Yazarkasaya XRaporu alınıyor.");
+            Config.log("Yazarkasaya XRaporu alınıyor.");
             ApiResult apiResult = new ApiResult();
 
             try
@@ -356,7 +356,7 @@ namespace ObdeNex.CashRegister.Hugin
         [HttpGet]
         public ApiResult CashRegisterZReport()
         {
-            Config.logAsync("Yazarkasaya ZRaporu alınıyor");
+            Config.log("Yazarkasaya ZRaporu alınıyor");
 
             ApiResult apiResult = new ApiResult();
 
@@ -416,7 +416,7 @@ namespace ObdeNex.CashRegister.Hugin
             {
                 apiResult.status = System.Net.HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation() { value = "Yazarkasa bağlantısını kontrol ediniz" });
-                Config.logAsync("ERROR / CashRegisterSale :"+e.Message);
+                Config.log("ERROR / CashRegisterSale :"+e.Message);
             }
             return apiResult;
         }
@@ -441,7 +441,7 @@ namespace ObdeNex.CashRegister.Hugin
             {
                 apiResult.status = System.Net.HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation() { value = "Yazarkasa bağlantısını kontrol ediniz. "+e.Message });
-                Config.logAsync("ERROR / CashRegisterProductItem :" + e.Message);
+                Config.log("ERROR / CashRegisterProductItem :" + e.Message);
             }
             return apiResult;
         }
@@ -600,7 +600,7 @@ namespace ObdeNex.CashRegister.Hugin
             if (cashRegister.isConnected == false || Program.cashRegisterProvider == null)
             {
 
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
+                Config.log("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
                 try
                 {
                     cashRegister.isConnected = false;
@@ -631,18 +631,18 @@ namespace ObdeNex.CashRegister.Hugin
 
                     if (cashRegister.isConnected)
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                        Config.log("Yazarkasaya bağlantısı kuruldu ");
                     }
                     else
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                        Config.log("Yazarkasaya bağlantısı kurulamadı. ");
                     }
                     Config.set(cashRegister);
 
                 }
                 catch (System.Exception e)
                 {
-                    Config.logAsync("Yazarkasaya bağlantısında hata. " + e.Message);
+                    Config.log("Yazarkasaya bağlantısında hata. " + e.Message);
                     apiResult.valid.Add(new Validation() { value = e.Message });
                 }
             }

@@ -35,7 +35,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
             Exception e = (Exception)args.ExceptionObject;
             System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
-            Config.logAsync("Error : " + e.Message.ToString());
+            Config.log("Error : " + e.Message.ToString());
         }
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {

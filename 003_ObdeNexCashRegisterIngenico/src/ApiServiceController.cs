@@ -27,7 +27,7 @@ namespace ObdeNex.CashRegister.Ingenico
         {
 
             ApiResult result = new ApiResult();
-            Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
+            Config.log("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
             if (Program.cashRegisterProvider != null)
             {
                 try
@@ -70,7 +70,7 @@ namespace ObdeNex.CashRegister.Ingenico
                 result.valid.Add(new Validation() { value = "Bağlı cihaz bulunamadı." });
                 return result;
             }
-            Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
+            Config.log("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
             try
             {
 
@@ -93,11 +93,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
                 if (cashRegister.isConnected)
                 {
-                    Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                    Config.log("Yazarkasaya bağlantısı kuruldu ");
                 }
                 else
                 {
-                    Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                    Config.log("Yazarkasaya bağlantısı kurulamadı. ");
                 }
                 Config.set(cashRegister);
             }
@@ -117,7 +117,7 @@ namespace ObdeNex.CashRegister.Ingenico
             CashRegister cashRegister = Config.get();
             if (cashRegister != null && cashRegister.connection != null)
             {
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegister.connection.ipAddress);
+                Config.log("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegister.connection.ipAddress);
                 try
                 {
 
@@ -141,11 +141,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
                     if (cashRegister.isConnected)
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                        Config.log("Yazarkasaya bağlantısı kuruldu ");
                     }
                     else
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                        Config.log("Yazarkasaya bağlantısı kurulamadı. ");
                     }
                     Config.set(cashRegister);
                 }
@@ -166,7 +166,7 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterUpdateParameter()
         {
             ApiResult result = new ApiResult();
-            Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
+            Config.log("Yazarkasaya parametreleri güncelleniyor. ");
             if (Program.cashRegisterProvider != null)
             {
                 try
@@ -176,7 +176,7 @@ namespace ObdeNex.CashRegister.Ingenico
                 catch (Exception ex)
                 {
                     result.valid.Add(new Validation() { value = "ERROR / CashRegisterUpdateParameter :" + ex.Message });
-                    Config.logAsync("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + ex.Message);
+                    Config.log("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + ex.Message);
                 }
             }
             else
@@ -200,7 +200,7 @@ namespace ObdeNex.CashRegister.Ingenico
             result.result = true;
 
             Config.set(cashRegister);
-            Config.logAsync("Yazarkasaya bağlantısı kesildi");
+            Config.log("Yazarkasaya bağlantısı kesildi");
             return result;
         }
 
@@ -210,7 +210,7 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterVoidReceipt(string order_id)
         {
             ApiResult result = new ApiResult();
-            Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + order_id);
+            Config.log("Yazarkasaya fiş/fatura iptal edildi." + order_id);
             try
             {
 
@@ -245,11 +245,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
                 if (result.valid.Count == 0)
                 {
-                    Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + config.order_id);
+                    Config.log("Yazarkasaya fiş/fatura iptal edildi." + config.order_id);
                 }
                 else
                 {
-                    Config.logAsync("Yazarkasaya fiş/fatura iptal edilemedi." + config.order_id);
+                    Config.log("Yazarkasaya fiş/fatura iptal edilemedi." + config.order_id);
                 }
             }
             catch (Exception ex)
@@ -266,7 +266,7 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterXReport()
         {
             ApiResult result = new ApiResult();
-            Config.logAsync("Yazarkasaya XRaporu alınıyor.");
+            Config.log("Yazarkasaya XRaporu alınıyor.");
             try
             {
                 result = Program.cashRegisterProvider.XReport();
@@ -301,7 +301,7 @@ namespace ObdeNex.CashRegister.Ingenico
         public ApiResult CashRegisterZReport()
         {
             ApiResult result = new ApiResult();
-            Config.logAsync("Yazarkasaya ZRaporu alınıyor");
+            Config.log("Yazarkasaya ZRaporu alınıyor");
             try
             {
                 result = Program.cashRegisterProvider.ZReport();
@@ -345,7 +345,7 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 result.status = HttpStatusCode.InternalServerError;
                 result.valid.Add(new Validation() { value = "ERROR / CashRegisterSale :" + ex.Message });
-                Config.logAsync("ERROR / CashRegisterSale :" + ex.Message);
+                Config.log("ERROR / CashRegisterSale :" + ex.Message);
             }
             return result;
         }
@@ -363,7 +363,7 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 result.status = HttpStatusCode.InternalServerError;
                 result.valid.Add(new Validation() { value = "ERROR / CashRegisterProductItem :" + ex.Message });
-                Config.logAsync("ERROR / CashRegisterProductItem :" + ex.Message);
+                Config.log("ERROR / CashRegisterProductItem :" + ex.Message);
             }
             return result;
         }
@@ -381,7 +381,7 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 result.status = HttpStatusCode.InternalServerError;
                 result.valid.Add(new Validation() { value = "ERROR / CashRegisterPaymentItem :" + ex.Message });
-                Config.logAsync("ERROR / CashRegisterPaymentItem :" + ex.Message);
+                Config.log("ERROR / CashRegisterPaymentItem :" + ex.Message);
             }
             return result;
         }
@@ -400,7 +400,7 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 result.status = HttpStatusCode.InternalServerError;
                 result.valid.Add(new Validation() { value = "ERROR / CashRegisterReloadTransaction :" + ex.Message });
-                Config.logAsync("ERROR / CashRegisterReloadTransaction :" + ex.Message);
+                Config.log("ERROR / CashRegisterReloadTransaction :" + ex.Message);
             }
             return result;
         }
@@ -419,7 +419,7 @@ namespace ObdeNex.CashRegister.Ingenico
             {
                 result.status = HttpStatusCode.InternalServerError;
                 result.valid.Add(new Validation() { value = "ERROR / CashRegisterCancelPaymentItem :" + ex.Message });
-                Config.logAsync("ERROR / CashRegisterCancelPaymentItem :" + ex.Message);
+                Config.log("ERROR / CashRegisterCancelPaymentItem :" + ex.Message);
             }
             return result;
         }
@@ -510,7 +510,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             if (!cashRegister.isConnected || Program.cashRegisterProvider == null)
             {
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
+                Config.log("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
                 try
                 {
 
@@ -540,11 +540,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
                     if (cashRegister.isConnected)
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
+                        Config.log("Yazarkasaya bağlantısı kuruldu ");
                     }
                     else
                     {
-                        Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                        Config.log("Yazarkasaya bağlantısı kurulamadı. ");
                     }
                     Config.set(cashRegister);
                 }

@@ -38,7 +38,7 @@ namespace ObdeNex.CashRegister.Ingenico
         {
             Exception e = (Exception)args.ExceptionObject;
             EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
-            Config.logAsync("Error : " + e.Message.ToString());
+            Config.log("Error : " + e.Message.ToString());
 
         }
 

@@ -30,7 +30,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult result = new ApiResult();
 
-            Config.logAsync("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
+            Config.log("Yazarkasaya fiş/fatura başlatılıyor. " + header.order_id);
             if (Program.cashRegisterProvider != null)
             {
                 try
@@ -80,7 +80,7 @@ namespace ObdeNex.CashRegister.PrinoNo
                 return result;
             }
 
-            Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegisterConfig.connection.ipAddress);
+            Config.log("Yazarkasaya bağlantı kuruluyor. " + cashRegisterConfig.connection.ipAddress);
 
             try
             {
@@ -104,8 +104,8 @@ namespace ObdeNex.CashRegister.PrinoNo
                     cashRegisterConfig.isConnected = false;
                 }
 
-                if (cashRegisterConfig.isConnected == true) Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
-                else Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                if (cashRegisterConfig.isConnected == true) Config.log("Yazarkasaya bağlantısı kuruldu ");
+                else Config.log("Yazarkasaya bağlantısı kurulamadı. ");
 
 
 
@@ -132,7 +132,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             if (cashRegisterConfig != null && cashRegisterConfig.connection != null)
             {
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegisterConfig.connection.ipAddress);
+                Config.log("Yazarkasaya bağlantı kuruluyor. IP:" + cashRegisterConfig.connection.ipAddress);
 
                 try
                 {
@@ -158,8 +158,8 @@ namespace ObdeNex.CashRegister.PrinoNo
                         cashRegisterConfig.isConnected = false;
                     }
 
-                    if (cashRegisterConfig.isConnected == true) Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
-                    else Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                    if (cashRegisterConfig.isConnected == true) Config.log("Yazarkasaya bağlantısı kuruldu ");
+                    else Config.log("Yazarkasaya bağlantısı kurulamadı. ");
 
 
 
@@ -190,7 +190,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             ApiResult result = new ApiResult();
 
-            Config.logAsync("Yazarkasaya parametreleri güncelleniyor. ");
+            Config.log("Yazarkasaya parametreleri güncelleniyor. ");
 
             if (Program.cashRegisterProvider != null)
             {
@@ -204,7 +204,7 @@ namespace ObdeNex.CashRegister.PrinoNo
                 {
                     result.valid.Add(new Validation { value = "ERROR / CashRegisterUpdateParameter :" + err.Message });
 
-                    Config.logAsync("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + err.Message);
+                    Config.log("Yazarkasaya parametreleri güncellenirken bir hata alındı. " + err.Message);
                 }
             }
             else
@@ -233,7 +233,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             Config.set(cashRegister);
 
-            Config.logAsync("Yazarkasaya bağlantısı kesildi");
+            Config.log("Yazarkasaya bağlantısı kesildi");
 
             return apiResult;
         }
@@ -250,7 +250,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult apiResult = new ApiResult();
 
-            Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + order_id);
+            Config.log("Yazarkasaya fiş/fatura iptal edildi." + order_id);
 
             try
             {
@@ -287,10 +287,10 @@ namespace ObdeNex.CashRegister.PrinoNo
                 apiResult = Program.cashRegisterProvider.VoidReceipt(cashRegister.order_id);
 
                 if (apiResult.valid.Count == 0) {
-                    Config.logAsync("Yazarkasaya fiş/fatura iptal edildi." + cashRegister.order_id);
+                    Config.log("Yazarkasaya fiş/fatura iptal edildi." + cashRegister.order_id);
                 }
                 else
-                    Config.logAsync("Yazarkasaya fiş/fatura iptal edilemedi." + cashRegister.order_id);
+                    Config.log("Yazarkasaya fiş/fatura iptal edilemedi." + cashRegister.order_id);
 
             }
             catch (Exception err)
@@ -314,7 +314,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult apiResult = new ApiResult();
 
-            Config.logAsync("Yazarkasaya XRaporu alınıyor.");
+            Config.log("Yazarkasaya XRaporu alınıyor.");
 
             try
             {
@@ -357,7 +357,7 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             ApiResult apiResult = new ApiResult();
 
-            Config.logAsync("Yazarkasaya ZRaporu alınıyor");
+            Config.log("Yazarkasaya ZRaporu alınıyor");
 
             try
             {
@@ -411,7 +411,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 apiResult.status = HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation { value = "ERROR / CashRegisterSale :" + err.Message });
-                Config.logAsync("ERROR / CashRegisterSale :" + err.Message);
+                Config.log("ERROR / CashRegisterSale :" + err.Message);
             }
 
             return apiResult;
@@ -433,7 +433,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 apiResult.status = HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation { value = "ERROR / CashRegisterProductItem :" + err.Message });
-                Config.logAsync("ERROR / CashRegisterProductItem :" + err.Message);
+                Config.log("ERROR / CashRegisterProductItem :" + err.Message);
             }
 
             return apiResult;
@@ -455,7 +455,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 apiResult.status = HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation { value = "ERROR / CashRegisterPaymentItem :" + err.Message });
-                Config.logAsync("ERROR / CashRegisterPaymentItem :" + err.Message);
+                Config.log("ERROR / CashRegisterPaymentItem :" + err.Message);
             }
 
             return apiResult;
@@ -477,7 +477,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 apiResult.status = HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation { value = "ERROR / CashRegisterReloadTransaction :" + err.Message });
-                Config.logAsync("ERROR / CashRegisterReloadTransaction :" + err.Message);
+                Config.log("ERROR / CashRegisterReloadTransaction :" + err.Message);
             }
 
             return apiResult;
@@ -499,7 +499,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             {
                 apiResult.status = HttpStatusCode.InternalServerError;
                 apiResult.valid.Add(new Validation { value = "ERROR / CashRegisterCancelPaymentItem :" + err.Message });
-                Config.logAsync("ERROR / CashRegisterCancelPaymentItem :" + err.Message);
+                Config.log("ERROR / CashRegisterCancelPaymentItem :" + err.Message);
             }
 
             return apiResult;
@@ -606,7 +606,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             if (cashRegister.isConnected == false || Program.cashRegisterProvider == null)
             {
-                Config.logAsync("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
+                Config.log("Yazarkasaya bağlantı kuruluyor. " + cashRegister.connection.ipAddress);
 
                 try
                 {
@@ -639,8 +639,8 @@ namespace ObdeNex.CashRegister.PrinoNo
                         cashRegister.isConnected = false;
                     }
 
-                    if (cashRegister.isConnected == true) Config.logAsync("Yazarkasaya bağlantısı kuruldu ");
-                    else Config.logAsync("Yazarkasaya bağlantısı kurulamadı. ");
+                    if (cashRegister.isConnected == true) Config.log("Yazarkasaya bağlantısı kuruldu ");
+                    else Config.log("Yazarkasaya bağlantısı kurulamadı. ");
 
 
 

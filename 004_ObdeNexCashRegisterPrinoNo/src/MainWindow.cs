@@ -34,7 +34,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
 
-            Config.logAsync("Error : " + e.Message.ToString());
+            Config.log("Error : " + e.Message.ToString());
         }
 
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)

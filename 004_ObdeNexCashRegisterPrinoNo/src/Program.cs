@@ -83,7 +83,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             }
             catch (Exception err)
             {
-                Config.logAsync("Startup:" + err.Message.ToString());
+                Config.log("Startup:" + err.Message.ToString());
             }
         }
 

@@ -12,7 +12,7 @@ namespace ObdeNex.GCallerID
         /// Appends one line to a per-day file under logs\callerid beside the executable, creating
         /// the folder if needed.
         /// </summary>
-        public static void logAsync(string logMesaji)
+        public static void log(string logMesaji)
         {
             string applicationPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string logDir = applicationPath + @"\logs\callerid";

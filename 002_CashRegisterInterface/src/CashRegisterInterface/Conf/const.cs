@@ -58,7 +58,7 @@ namespace CashRegisterInterface.Conf
         /// <summary>
         /// Writes synchronously. There is one file per day, and each line is stamped to the minute.
         /// </summary>
-        public static void logAsync(String logMesaji)
+        public static void log(String logMesaji)
         {
             var path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             // The name uses DateTime.Today at call time, so entries after midnight go to the next

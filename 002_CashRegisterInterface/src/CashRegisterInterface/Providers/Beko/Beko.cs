@@ -331,7 +331,7 @@ namespace CashRegisterInterface.Providers.Beko
             else
             {
                 // The same text is both logged and returned to the caller.
-                CashRegisterInterface.Conf.Config.logAsync("Hata: " + (int)lastError + " (" + lastError.ToString() + ")\n" + ErrorDetailString());
+                CashRegisterInterface.Conf.Config.log("Hata: " + (int)lastError + " (" + lastError.ToString() + ")\n" + ErrorDetailString());
 
                 result.valid.Add(new Validation()
                 {

@@ -37,7 +37,7 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
             byte[] error = new byte[256];
             GMPSmartDLL.GetErrorMessage(errorCode, error);
             string message = GMP_Tools.SetEncoding(error).Replace("\0", "");
-            Config.logAsync("Yazarkasa hata kodu " + errorCode + " : " + message);
+            Config.log("Yazarkasa hata kodu " + errorCode + " : " + message);
             return message;
         }
     }
@@ -49,7 +49,7 @@ namespace ObdeNex.CashRegister.Ingenico.GMPSmartDLL
         /// </summary>
         public static void DisplayEcrStatus(ST_GMP_PAIR_RESP pairingResp, ST_ECHO stEcho)
         {
-            Config.logAsync("Yazarkasa " + pairingResp.szEcrSerialNumber + " Z No: " + stEcho.ZNo + " Fiş No: " + stEcho.FNo);
+            Config.log("Yazarkasa " + pairingResp.szEcrSerialNumber + " Z No: " + stEcho.ZNo + " Fiş No: " + stEcho.FNo);
         }
     }
 }
