@@ -13,14 +13,14 @@ namespace ObdeNex.CashRegister.Hugin
         private string sayac_str;
         private IDisposable api_server;
         private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.ContextMenuStrip TaskBarMernu;
+        private System.Windows.Forms.ContextMenuStrip TaskBarMenu;
         private System.Windows.Forms.ToolStripMenuItem Open;
         private ToolStripMenuItem Exit;
         private NotifyIcon notifyIcon2;
         private static System.Timers.Timer CashRegister_Status_Check_Timer;
         private RichTextBox logs;
-        private ToolStripMenuItem toolStripMenuItem1;
-        private ToolStripMenuItem toolStripMenuItem2;
+        private ToolStripMenuItem ShowDefinitions;
+        private ToolStripMenuItem UpdateParameters;
 
         public MainWindow(IDisposable _server)
         {
@@ -28,10 +28,10 @@ namespace ObdeNex.CashRegister.Hugin
 
             InitializeComponent();
 
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(MyHandler);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
 
         }
-        void MyHandler(object sender, UnhandledExceptionEventArgs args)
+        void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
             System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
@@ -45,7 +45,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
            
         }
-        private void MainForm_Shown(object sender, EventArgs e)
+        private void MainWindow_Shown(object sender, EventArgs e)
         {
 
             this.Hide();
@@ -73,7 +73,7 @@ namespace ObdeNex.CashRegister.Hugin
         {
             base.Show();
         }
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void ShowDefinitions_Click(object sender, EventArgs e)
         {
             if (Program.cashRegisterProvider == null)
             {
@@ -96,7 +96,7 @@ namespace ObdeNex.CashRegister.Hugin
 
 
         }
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void UpdateParameters_Click(object sender, EventArgs e)
         {
             if (Program.cashRegisterProvider == null)
             {
@@ -130,25 +130,25 @@ namespace ObdeNex.CashRegister.Hugin
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainWindow));
-            this.TaskBarMernu = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.TaskBarMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.Exit = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.ShowDefinitions = new System.Windows.Forms.ToolStripMenuItem();
             this.Open = new System.Windows.Forms.ToolStripMenuItem();
             this.notifyIcon2 = new System.Windows.Forms.NotifyIcon(this.components);
             this.logs = new System.Windows.Forms.RichTextBox();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
-            this.TaskBarMernu.SuspendLayout();
+            this.UpdateParameters = new System.Windows.Forms.ToolStripMenuItem();
+            this.TaskBarMenu.SuspendLayout();
             this.SuspendLayout();
             // 
-            // TaskBarMernu
+            // TaskBarMenu
             // 
-            this.TaskBarMernu.ImageScalingSize = new System.Drawing.Size(32, 32);
-            this.TaskBarMernu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem1,
-            this.toolStripMenuItem2,
+            this.TaskBarMenu.ImageScalingSize = new System.Drawing.Size(32, 32);
+            this.TaskBarMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.ShowDefinitions,
+            this.UpdateParameters,
             this.Exit});
-            this.TaskBarMernu.Name = "TaskBarMernu";
-            this.TaskBarMernu.Size = new System.Drawing.Size(178, 70);
+            this.TaskBarMenu.Name = "TaskBarMenu";
+            this.TaskBarMenu.Size = new System.Drawing.Size(178, 70);
             // 
             // Exit
             // 
@@ -157,12 +157,12 @@ namespace ObdeNex.CashRegister.Hugin
             this.Exit.Text = "Çıkış";
             this.Exit.Click += new System.EventHandler(this.Exit_Click);
             // 
-            // toolStripMenuItem1
+            // ShowDefinitions
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(177, 22);
-            this.toolStripMenuItem1.Text = "Aç";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.ShowDefinitions.Name = "ShowDefinitions";
+            this.ShowDefinitions.Size = new System.Drawing.Size(177, 22);
+            this.ShowDefinitions.Text = "Aç";
+            this.ShowDefinitions.Click += new System.EventHandler(this.ShowDefinitions_Click);
             // 
             // Open
             // 
@@ -171,7 +171,7 @@ namespace ObdeNex.CashRegister.Hugin
             // 
             // notifyIcon2
             // 
-            this.notifyIcon2.ContextMenuStrip = this.TaskBarMernu;
+            this.notifyIcon2.ContextMenuStrip = this.TaskBarMenu;
             this.notifyIcon2.Icon = ((System.Drawing.Icon)(resources.GetObject("notifyIcon2.Icon")));
             this.notifyIcon2.Text = "ObdeNex Hugin Yazarkasa";
             this.notifyIcon2.Visible = true;
@@ -190,19 +190,19 @@ namespace ObdeNex.CashRegister.Hugin
             this.logs.TabIndex = 1;
             this.logs.Text = "";
             // 
-            // toolStripMenuItem2
+            // UpdateParameters
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(177, 22);
-            this.toolStripMenuItem2.Text = "Parametre Güncelle";
-            this.toolStripMenuItem2.Click += new System.EventHandler(this.toolStripMenuItem2_Click);
+            this.UpdateParameters.Name = "UpdateParameters";
+            this.UpdateParameters.Size = new System.Drawing.Size(177, 22);
+            this.UpdateParameters.Text = "Parametre Güncelle";
+            this.UpdateParameters.Click += new System.EventHandler(this.UpdateParameters_Click);
             // 
             // MainWindow
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(400, 506);
-            this.ContextMenuStrip = this.TaskBarMernu;
+            this.ContextMenuStrip = this.TaskBarMenu;
             this.Controls.Add(this.logs);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
@@ -214,9 +214,9 @@ namespace ObdeNex.CashRegister.Hugin
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainWindow_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainWindow_FormClosed);
             this.Load += new System.EventHandler(this.MainWindow_Load);
-            this.Shown += new System.EventHandler(this.MainForm_Shown);
+            this.Shown += new System.EventHandler(this.MainWindow_Shown);
             this.Resize += new System.EventHandler(this.MainWindow_Resize);
-            this.TaskBarMernu.ResumeLayout(false);
+            this.TaskBarMenu.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }

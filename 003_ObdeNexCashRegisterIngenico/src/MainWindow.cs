@@ -20,21 +20,21 @@ namespace ObdeNex.CashRegister.Ingenico
     {
         IDisposable api_server;
         private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.ContextMenuStrip TaskBarMernu;
+        private System.Windows.Forms.ContextMenuStrip TaskBarMenu;
         private System.Windows.Forms.ToolStripMenuItem Open;
         private System.Windows.Forms.ToolStripMenuItem Exit;
         private System.Windows.Forms.NotifyIcon notifyIcon2;
         private System.Windows.Forms.RichTextBox logs;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem1;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem2;
+        private System.Windows.Forms.ToolStripMenuItem ShowDefinitions;
+        private System.Windows.Forms.ToolStripMenuItem UpdateParameters;
         public MainWindow(IDisposable _server)
         {
 
             api_server = _server;
             InitializeComponent();
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(MyHandler);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
         }
-        void MyHandler(Object sender, UnhandledExceptionEventArgs args)
+        void UnhandledExceptionHandler(Object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
             EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
@@ -55,7 +55,7 @@ namespace ObdeNex.CashRegister.Ingenico
 
         }
 
-        private void MainForm_Shown(object sender, EventArgs e)
+        private void MainWindow_Shown(object sender, EventArgs e)
         {
             this.Hide();
         }
@@ -86,7 +86,7 @@ namespace ObdeNex.CashRegister.Ingenico
             this.Show();
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void ShowDefinitions_Click(object sender, EventArgs e)
         {
             if (Program.cashRegisterProvider == null)
             {
@@ -109,7 +109,7 @@ namespace ObdeNex.CashRegister.Ingenico
            this.Show();
             }
 
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void UpdateParameters_Click(object sender, EventArgs e)
         {
             if (Program.cashRegisterProvider == null)
             {
@@ -137,39 +137,39 @@ namespace ObdeNex.CashRegister.Ingenico
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainWindow));
-            this.TaskBarMernu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
+            this.TaskBarMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.ShowDefinitions = new System.Windows.Forms.ToolStripMenuItem();
+            this.UpdateParameters = new System.Windows.Forms.ToolStripMenuItem();
             this.Exit = new System.Windows.Forms.ToolStripMenuItem();
             this.Open = new System.Windows.Forms.ToolStripMenuItem();
             this.notifyIcon2 = new System.Windows.Forms.NotifyIcon(this.components);
             this.logs = new System.Windows.Forms.RichTextBox();
-            this.TaskBarMernu.SuspendLayout();
+            this.TaskBarMenu.SuspendLayout();
             this.SuspendLayout();
             // 
-            // TaskBarMernu
+            // TaskBarMenu
             // 
-            this.TaskBarMernu.ImageScalingSize = new System.Drawing.Size(32, 32);
-            this.TaskBarMernu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem1,
-            this.toolStripMenuItem2,
+            this.TaskBarMenu.ImageScalingSize = new System.Drawing.Size(32, 32);
+            this.TaskBarMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.ShowDefinitions,
+            this.UpdateParameters,
             this.Exit});
-            this.TaskBarMernu.Name = "TaskBarMernu";
-            this.TaskBarMernu.Size = new System.Drawing.Size(190, 70);
+            this.TaskBarMenu.Name = "TaskBarMenu";
+            this.TaskBarMenu.Size = new System.Drawing.Size(190, 70);
             // 
-            // toolStripMenuItem1
+            // ShowDefinitions
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(189, 22);
-            this.toolStripMenuItem1.Text = "Open";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.ShowDefinitions.Name = "ShowDefinitions";
+            this.ShowDefinitions.Size = new System.Drawing.Size(189, 22);
+            this.ShowDefinitions.Text = "Open";
+            this.ShowDefinitions.Click += new System.EventHandler(this.ShowDefinitions_Click);
             // 
-            // toolStripMenuItem2
+            // UpdateParameters
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(189, 22);
-            this.toolStripMenuItem2.Text = "Default Configuration";
-            this.toolStripMenuItem2.Click += new System.EventHandler(this.toolStripMenuItem2_Click);
+            this.UpdateParameters.Name = "UpdateParameters";
+            this.UpdateParameters.Size = new System.Drawing.Size(189, 22);
+            this.UpdateParameters.Text = "Default Configuration";
+            this.UpdateParameters.Click += new System.EventHandler(this.UpdateParameters_Click);
             // 
             // Exit
             // 
@@ -185,7 +185,7 @@ namespace ObdeNex.CashRegister.Ingenico
             // 
             // notifyIcon2
             // 
-            this.notifyIcon2.ContextMenuStrip = this.TaskBarMernu;
+            this.notifyIcon2.ContextMenuStrip = this.TaskBarMenu;
             this.notifyIcon2.Icon = ((System.Drawing.Icon)(resources.GetObject("notifyIcon2.Icon")));
             this.notifyIcon2.Text = "ObdeNex Ingenico Yazarkasa";
             this.notifyIcon2.Visible = true;
@@ -210,7 +210,7 @@ namespace ObdeNex.CashRegister.Ingenico
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(400, 506);
-            this.ContextMenuStrip = this.TaskBarMernu;
+            this.ContextMenuStrip = this.TaskBarMenu;
             this.Controls.Add(this.logs);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
@@ -222,9 +222,9 @@ namespace ObdeNex.CashRegister.Ingenico
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainWindow_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainWindow_FormClosed);
             this.Load += new System.EventHandler(this.MainWindow_Load);
-            this.Shown += new System.EventHandler(this.MainForm_Shown);
+            this.Shown += new System.EventHandler(this.MainWindow_Shown);
             this.Resize += new System.EventHandler(this.MainWindow_Resize);
-            this.TaskBarMernu.ResumeLayout(false);
+            this.TaskBarMenu.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }

@@ -13,22 +13,22 @@ namespace ObdeNex.CashRegister.PrinoNo
         private IDisposable api_server;
 
         private System.ComponentModel.IContainer components;
-        private ContextMenuStrip TaskBarMernu;
+        private ContextMenuStrip TaskBarMenu;
         private ToolStripMenuItem Open;
         private ToolStripMenuItem Exit;
         private NotifyIcon notifyIcon2;
         private RichTextBox logs;
-        private ToolStripMenuItem toolStripMenuItem1;
-        private ToolStripMenuItem toolStripMenuItem2;
+        private ToolStripMenuItem ShowDefinitions;
+        private ToolStripMenuItem UpdateParameters;
 
         public MainWindow(IDisposable _server)
         {
             api_server = _server;
             InitializeComponent();
-            AppDomain.CurrentDomain.UnhandledException += MyHandler;
+            AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionHandler;
         }
 
-        void MyHandler(object sender, UnhandledExceptionEventArgs args)
+        void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
 
@@ -50,7 +50,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
         }
 
-        private void MainForm_Shown(object sender, EventArgs e)
+        private void MainWindow_Shown(object sender, EventArgs e)
         {
             this.Hide();
         }
@@ -88,7 +88,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             Show();
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void ShowDefinitions_Click(object sender, EventArgs e)
         {
             if (Program.cashRegisterProvider == null)
             {
@@ -111,7 +111,7 @@ namespace ObdeNex.CashRegister.PrinoNo
            
         }
 
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void UpdateParameters_Click(object sender, EventArgs e)
         {
             if (Program.cashRegisterProvider == null)
             {
@@ -144,39 +144,39 @@ namespace ObdeNex.CashRegister.PrinoNo
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainWindow));
-            this.TaskBarMernu = new ContextMenuStrip(this.components);
-            this.toolStripMenuItem1 = new ToolStripMenuItem();
-            this.toolStripMenuItem2 = new ToolStripMenuItem();
+            this.TaskBarMenu = new ContextMenuStrip(this.components);
+            this.ShowDefinitions = new ToolStripMenuItem();
+            this.UpdateParameters = new ToolStripMenuItem();
             this.Exit = new ToolStripMenuItem();
             this.Open = new ToolStripMenuItem();
             this.notifyIcon2 = new NotifyIcon(this.components);
             this.logs = new RichTextBox();
-            this.TaskBarMernu.SuspendLayout();
+            this.TaskBarMenu.SuspendLayout();
             this.SuspendLayout();
             // 
-            // TaskBarMernu
+            // TaskBarMenu
             // 
-            this.TaskBarMernu.ImageScalingSize = new System.Drawing.Size(32, 32);
-            this.TaskBarMernu.Items.AddRange(new ToolStripItem[] {
-            this.toolStripMenuItem1,
-            this.toolStripMenuItem2,
+            this.TaskBarMenu.ImageScalingSize = new System.Drawing.Size(32, 32);
+            this.TaskBarMenu.Items.AddRange(new ToolStripItem[] {
+            this.ShowDefinitions,
+            this.UpdateParameters,
             this.Exit});
-            this.TaskBarMernu.Name = "TaskBarMernu";
-            this.TaskBarMernu.Size = new System.Drawing.Size(190, 70);
+            this.TaskBarMenu.Name = "TaskBarMenu";
+            this.TaskBarMenu.Size = new System.Drawing.Size(190, 70);
             // 
-            // toolStripMenuItem1
+            // ShowDefinitions
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(189, 22);
-            this.toolStripMenuItem1.Text = "Open";
-            this.toolStripMenuItem1.Click += new EventHandler(this.toolStripMenuItem1_Click);
+            this.ShowDefinitions.Name = "ShowDefinitions";
+            this.ShowDefinitions.Size = new System.Drawing.Size(189, 22);
+            this.ShowDefinitions.Text = "Open";
+            this.ShowDefinitions.Click += new EventHandler(this.ShowDefinitions_Click);
             // 
-            // toolStripMenuItem2
+            // UpdateParameters
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(189, 22);
-            this.toolStripMenuItem2.Text = "Default Configuration";
-            this.toolStripMenuItem2.Click += new EventHandler(this.toolStripMenuItem2_Click);
+            this.UpdateParameters.Name = "UpdateParameters";
+            this.UpdateParameters.Size = new System.Drawing.Size(189, 22);
+            this.UpdateParameters.Text = "Default Configuration";
+            this.UpdateParameters.Click += new EventHandler(this.UpdateParameters_Click);
             // 
             // Exit
             // 
@@ -192,7 +192,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             // 
             // notifyIcon2
             // 
-            this.notifyIcon2.ContextMenuStrip = this.TaskBarMernu;
+            this.notifyIcon2.ContextMenuStrip = this.TaskBarMenu;
             this.notifyIcon2.Icon = ((System.Drawing.Icon)(resources.GetObject("notifyIcon2.Icon")));
             this.notifyIcon2.Text = "ObdeNex PrinoNo Yazarkasa";
             this.notifyIcon2.Visible = true;
@@ -217,7 +217,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(400, 506);
-            this.ContextMenuStrip = this.TaskBarMernu;
+            this.ContextMenuStrip = this.TaskBarMenu;
             this.Controls.Add(this.logs);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
@@ -229,9 +229,9 @@ namespace ObdeNex.CashRegister.PrinoNo
             this.FormClosing += new FormClosingEventHandler(this.MainWindow_FormClosing);
             this.FormClosed += new FormClosedEventHandler(this.MainWindow_FormClosed);
             this.Load += new EventHandler(this.MainWindow_Load);
-            this.Shown += new EventHandler(this.MainForm_Shown);
+            this.Shown += new EventHandler(this.MainWindow_Shown);
             this.Resize += new EventHandler(this.MainWindow_Resize);
-            this.TaskBarMernu.ResumeLayout(false);
+            this.TaskBarMenu.ResumeLayout(false);
             this.ResumeLayout(false);
         }
     }

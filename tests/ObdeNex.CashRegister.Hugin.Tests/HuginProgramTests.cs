@@ -162,7 +162,7 @@ public class HuginProgramTests : IDisposable
         Assert.Empty(Get("CashRegisterUpdateParameter")["valid"]);
         Assert.Empty(Post("CashRegisterProductItem", item)["valid"]);
         Get("CashRegisterVoidLastReceipt");
-        using (var window = new MainWindow(server)) Assert.Equal("Kaydedildi", Click(window, "toolStripMenuItem2"));
+        using (var window = new MainWindow(server)) Assert.Equal("Kaydedildi", Click(window, "UpdateParameters"));
         Assert.Equal("1", (string)Post("CashRegisterHeader", new { docType = 0, order_id = "B" })["result"]["LastZReportNo"]);
     }
 
@@ -171,7 +171,7 @@ public class HuginProgramTests : IDisposable
     {
         using (var window = new MainWindow(server))
         {
-            Click(window, "toolStripMenuItem1");
+            Click(window, "ShowDefinitions");
             var text = ((RichTextBox)Field(window, "logs")).Text;
             Assert.Contains("KREDİ TANIMLARI" + Environment.NewLine + "CARISATIS", text);
             Assert.Contains("DEPARTMAN TANIMLARI" + Environment.NewLine + "GIDA      |2         |2         |%10", text);

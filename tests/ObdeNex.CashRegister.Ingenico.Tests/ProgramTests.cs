@@ -188,14 +188,14 @@ namespace ObdeNex.CashRegister.Ingenico.Tests
             Assert.Equal("Hata Kodu = 0xF00B : Şifre hatalı", Error(Get("CashRegisterUpdateParameter")));
             config.connection.password = "1234";
             Config.set(config);
-            Assert.Equal("Kaydedildi", MessageOf("toolStripMenuItem2"));
+            Assert.Equal("Kaydedildi", MessageOf("UpdateParameters"));
         }
 
         [Fact]
         public void OpenListsTheTaxRatesAndTheDepartmentsWrittenByUpdateParameter()
         {
             Assert.Empty(Get("CashRegisterUpdateParameter")["valid"]);
-            using (MainWindow window = Click("toolStripMenuItem1"))
+            using (MainWindow window = Click("ShowDefinitions"))
             {
                 Assert.Contains("3    % 20.00", window.Controls[0].Text);
                 Assert.Contains("GIDA", window.Controls[0].Text);

@@ -143,7 +143,7 @@ public class PrinoNoProgramTests : IDisposable
         using (var window = new MainWindow(server))
         {
             var shown = Task.Run(() => CloseMessageBox());
-            Click(window, "toolStripMenuItem2");
+            Click(window, "UpdateParameters");
             Assert.Equal("Kaydedildi", shown.Result);
         }
     }
@@ -153,7 +153,7 @@ public class PrinoNoProgramTests : IDisposable
     {
         using (var window = new MainWindow(server))
         {
-            Click(window, "toolStripMenuItem1");
+            Click(window, "ShowDefinitions");
             Assert.Contains("Cihaz departman çağırmayı desteklemiyor.", ((RichTextBox)typeof(MainWindow).GetField("logs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).Text);
         }
     }
