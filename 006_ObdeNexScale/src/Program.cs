@@ -17,7 +17,7 @@ namespace ObdeNex.Scale
     internal static class Program
     {
         private static volatile bool _running = true;
-        private static Program.TcpBroadcaster _tcp;
+        private static TcpBroadcaster _tcp;
 
         private static readonly string ExeDir = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string ConfigPath = Path.Combine(ExeDir, "scale_config.json");
@@ -42,15 +42,15 @@ namespace ObdeNex.Scale
                     Console.CancelKeyPress += (s, e) => { e.Cancel = true; _running = false; };
 
                     // Config
-                    Program.Config cfg = Program.Config.LoadOrCreateDefault(ConfigPath);
+                    Config cfg = Config.LoadOrCreateDefault(ConfigPath);
 
-                    _tcp = new Program.TcpBroadcaster(cfg.TcpHost, cfg.TcpPort);
+                    _tcp = new TcpBroadcaster(cfg.TcpHost, cfg.TcpPort);
                     _tcp.Start();
                     _tcp.SendLine("#Terazi algılanıyor.");
 
                     // Öncelik: CLI → last_good → default
-                    Program.PortProfile preferred = Program.Cli.TryParse(args) ??
-                                                    Program.LastGood.TryLoad(LastGoodPath) ??
+                    PortProfile preferred = Cli.TryParse(args) ??
+                                                    LastGood.TryLoad(LastGoodPath) ??
                                                     cfg.DefaultPortProfile;
 
                     SerialPort sp = null;
@@ -70,7 +70,7 @@ namespace ObdeNex.Scale
                         }
                     }
 
-                    Program.LastGood.TrySave(LastGoodPath, preferred);
+                    LastGood.TrySave(LastGoodPath, preferred);
                     Console.WriteLine(LastGoodPath + preferred);    
 
                     // Okuma/yayın
@@ -78,7 +78,7 @@ namespace ObdeNex.Scale
 
                     using (sp)
                     {
-                        var reader = new Program.Reader(sp, cfg, _tcp);
+                        var reader = new Reader(sp, cfg, _tcp);
                         var th = new Thread(reader.Run) { IsBackground = true, Name = "SerialReader" };
                         th.Start();
 
@@ -91,36 +91,36 @@ namespace ObdeNex.Scale
                             {
                                 try { sp.Close(); } catch { }
                                 try { sp.Dispose(); } catch { }
-                                SerialPort sp2 = TryOpenAndPrime(preferred, cfg);
-                                if (sp2 == null)
+                                SerialPort reopened = TryOpenAndPrime(preferred, cfg);
+                                if (reopened == null)
                                 {
                                     _tcp.SendLine("#Terazi algılanıyor.");
                                     // A rescan may settle on a different port or settings.
                                     // "preferred" is updated through the out parameter so the next
                                     // recovery starts from the profile that worked.
-                                    SerialPort sp3 = ScanAll(cfg, out preferred);
-                                    if (sp3 == null)
+                                    SerialPort rescanned = ScanAll(cfg, out preferred);
+                                    if (rescanned == null)
                                     {
                                         _tcp.SendLine("#Terazi bulunamadı.");
                                         break;
                                     }
-                                    Program.LastGood.TrySave(LastGoodPath, preferred);
+                                    LastGood.TrySave(LastGoodPath, preferred);
                                     Console.WriteLine(LastGoodPath + preferred); 
-                                    sp = sp3;
+                                    sp = rescanned;
                                 }
                                 else
                                 {
-                                    sp = sp2;
+                                    sp = reopened;
                                 }
 
                                 _tcp.SendLine("#Teraziye bağlandı.");
-                                reader = new Program.Reader(sp, cfg, _tcp);
+                                reader = new Reader(sp, cfg, _tcp);
                                 th = new Thread(reader.Run) { IsBackground = true, Name = "SerialReader" };
                                 th.Start();
                             }
 
                             // “Veri yok” bilgi akışı
-                            if (Program.ElapsedMs(lastStatus) > cfg.NoDataStatusMs)
+                            if (ElapsedMs(lastStatus) > cfg.NoDataStatusMs)
                             {
                                 if (!reader.HadRecentData(cfg.NoDataStatusMs))
                                 {
@@ -147,7 +147,7 @@ namespace ObdeNex.Scale
         }
 
         // ---- Open -> prime -> sniff ----
-        private static SerialPort TryOpenAndPrime(Program.PortProfile p, Program.Config cfg)
+        private static SerialPort TryOpenAndPrime(PortProfile p, Config cfg)
         {
             try
             {
@@ -169,7 +169,7 @@ namespace ObdeNex.Scale
             }
         }
 
-        private static void Prime(SerialPort sp, Program.Config cfg)
+        private static void Prime(SerialPort sp, Config cfg)
         {
             try
             {
@@ -213,7 +213,7 @@ namespace ObdeNex.Scale
             catch { }
         }
 
-        private static bool QuickSniff(SerialPort sp, Program.Config cfg)
+        private static bool QuickSniff(SerialPort sp, Config cfg)
         {
             // Environment.TickCount wraps about every 24.9 days. Near the wrap, "end" can be
             // negative and the window ends at once.
@@ -234,7 +234,7 @@ namespace ObdeNex.Scale
         }
 
         // ---- Scan ALL ports with Baud/Frame grid ----
-        private static SerialPort ScanAll(Program.Config cfg, out Program.PortProfile found)
+        private static SerialPort ScanAll(Config cfg, out PortProfile found)
         {
             found = null;
             string[] ports = SerialPort.GetPortNames();
@@ -249,7 +249,7 @@ namespace ObdeNex.Scale
                 // Each port is tried across the whole baud × frame grid before moving on. With the
                 // defaults that is 7 × 6 = 42 profiles per port, each costing probe writes plus an
                 // 800 ms sniff window.
-                foreach (Program.PortProfile prof in cfg.PortProfilesFor(port))
+                foreach (PortProfile prof in cfg.PortProfilesFor(port))
                 {
                     SerialPort sp = TryOpenAndPrime(prof, cfg);
                     if (sp != null)
@@ -271,8 +271,8 @@ namespace ObdeNex.Scale
         private sealed class Reader
         {
             private readonly SerialPort _sp;
-            private readonly Program.Config _cfg;
-            private readonly Program.TcpBroadcaster _tcp;
+            private readonly Config _cfg;
+            private readonly TcpBroadcaster _tcp;
 
             private readonly byte[] _buf = new byte[4096];
             private readonly StringBuilder _line = new StringBuilder(256);
@@ -281,7 +281,7 @@ namespace ObdeNex.Scale
 
             public bool IsAlive { get; private set; }
 
-            public Reader(SerialPort sp, Program.Config cfg, Program.TcpBroadcaster tcp)
+            public Reader(SerialPort sp, Config cfg, TcpBroadcaster tcp)
             {
                 _sp = sp;
                 _cfg = cfg;
@@ -345,7 +345,7 @@ namespace ObdeNex.Scale
                             // HadRecentData still reports that no data came.
                             if (ElapsedMs(Math.Max(_lastDataTicks, _lastKickTicks)) > _cfg.QuietKickMs)
                             {
-                                Program.Prime(_sp, _cfg);
+                                Prime(_sp, _cfg);
                                 _lastKickTicks = DateTime.UtcNow.Ticks;
                             }
                             Thread.Sleep(5);
@@ -368,8 +368,8 @@ namespace ObdeNex.Scale
                     // an empty flush.
                     byte b = buf[i];
 
-                    if (b == Program.Config.STX) { _line.Clear(); continue; }
-                    if (b == Program.Config.ETX) { FlushLine(); _line.Clear(); continue; }
+                    if (b == Config.STX) { _line.Clear(); continue; }
+                    if (b == Config.ETX) { FlushLine(); _line.Clear(); continue; }
                     if (b == '\r' || b == '\n') { if (_line.Length > 0) { FlushLine(); _line.Clear(); } continue; }
 
                     if (b >= 0x20 && b <= 0x7E)
@@ -423,8 +423,8 @@ namespace ObdeNex.Scale
                 // only one.
                 while (_running && IsAlive)
                 {
-                    double t = Math.Round(rng.NextDouble() * 5.0 + 0.1, 3);
-                    _tcp.SendLine(t.ToString(CultureInfo.InvariantCulture));
+                    double weight = Math.Round(rng.NextDouble() * 5.0 + 0.1, 3);
+                    _tcp.SendLine(weight.ToString(CultureInfo.InvariantCulture));
                     Thread.Sleep(700);
                 }
             }
@@ -537,7 +537,7 @@ namespace ObdeNex.Scale
 
             public List<int> BaudRates { get; set; }
 
-            public List<Program.Frame> Frames { get; set; }
+            public List<Frame> Frames { get; set; }
             public List<string> ProbeStrings { get; set; }
             public List<string> ProbeBytesBase64 { get; set; }
             [JsonIgnore] public List<byte[]> ProbeBytes { get; set; }
@@ -556,16 +556,16 @@ namespace ObdeNex.Scale
             public bool DebugFake { get; set; }
 
             // Default portprofile (config)
-            public Program.PortProfile DefaultPortProfile { get; set; }
+            public PortProfile DefaultPortProfile { get; set; }
 
-            public static Program.Config LoadOrCreateDefault(string path)
+            public static Config LoadOrCreateDefault(string path)
             {
                 try
                 {
                     if (File.Exists(path))
                     {
                         string json = File.ReadAllText(path, Encoding.UTF8);
-                        Program.Config cfg = JsonSerializer.Deserialize<Program.Config>(json, new JsonSerializerOptions
+                        Config cfg = JsonSerializer.Deserialize<Config>(json, new JsonSerializerOptions
                         {
                             PropertyNameCaseInsensitive = true
                         });
@@ -584,7 +584,7 @@ namespace ObdeNex.Scale
                 catch (Exception ex) { Console.WriteLine(ex.Message); }
                 // The defaults are written only when the file is missing; a file that fails to
                 // load is kept for the user to mend, and the defaults serve this run.
-                Program.Config def = CreateDefault();
+                Config def = CreateDefault();
                 if (!File.Exists(path)) def.Save(path);
                 return def;
             }
@@ -593,25 +593,25 @@ namespace ObdeNex.Scale
             {
                 try
                 {
-                    string opt = JsonSerializer.Serialize(this, new JsonSerializerOptions { WriteIndented = true });
-                    File.WriteAllText(path, opt, Encoding.UTF8);
+                    string json = JsonSerializer.Serialize(this, new JsonSerializerOptions { WriteIndented = true });
+                    File.WriteAllText(path, json, Encoding.UTF8);
                 }
                 catch { }
             }
 
-            private static Program.Config CreateDefault()
+            private static Config CreateDefault()
             {
-                Program.Config cfg = new Program.Config
+                Config cfg = new Config
                 {
                     BaudRates = new List<int> { 9600, 4800, 2400, 19200, 38400, 57600, 115200 },
-                    Frames = new List<Program.Frame>
+                    Frames = new List<Frame>
                     {
-                        new Program.Frame { Parity="None", DataBits=8, StopBits="One", Dtr=true, Rts=true },
-                        new Program.Frame { Parity="Even", DataBits=7, StopBits="One", Dtr=true, Rts=true },
-                        new Program.Frame { Parity="None", DataBits=8, StopBits="One", Dtr=false, Rts=false },
-                        new Program.Frame { Parity="Even", DataBits=7, StopBits="One", Dtr=false, Rts=false },
-                        new Program.Frame { Parity="Even", DataBits=7, StopBits="Two", Dtr=true,  Rts=true  },
-                        new Program.Frame { Parity="Even", DataBits=7, StopBits="Two", Dtr=false, Rts=false }
+                        new Frame { Parity="None", DataBits=8, StopBits="One", Dtr=true, Rts=true },
+                        new Frame { Parity="Even", DataBits=7, StopBits="One", Dtr=true, Rts=true },
+                        new Frame { Parity="None", DataBits=8, StopBits="One", Dtr=false, Rts=false },
+                        new Frame { Parity="Even", DataBits=7, StopBits="One", Dtr=false, Rts=false },
+                        new Frame { Parity="Even", DataBits=7, StopBits="Two", Dtr=true,  Rts=true  },
+                        new Frame { Parity="Even", DataBits=7, StopBits="Two", Dtr=false, Rts=false }
                     },
                     ProbeStrings = new List<string> { "SI\r\n", "S\r\n", "Q\r\n", "RW\r\n", "R\r\n", "P\r\n", "\r\n" },
                     ProbeBytesBase64 = new List<string> { "BQ==", "G1A=" },
@@ -627,7 +627,7 @@ namespace ObdeNex.Scale
                     },
                     DebugFake = false,
 
-                    DefaultPortProfile = new Program.PortProfile
+                    DefaultPortProfile = new PortProfile
                     {
                         PortName = "COM2",
                         Baud = 9600,
@@ -664,18 +664,18 @@ namespace ObdeNex.Scale
                 // the earliest position wins. Each pattern must be valid on its own, or the Regex
                 // constructor throws; from LoadOrCreateDefault that exception leads to the default
                 // config in memory, with the file left as it is.
-                string combined = string.Join("|", list.Select(p => "(" + p + ")").ToArray());
+                string combined = string.Join("|", list.Select(p => "(" + p + ")"));
                 AnyRegex = new Regex(combined, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant);
             }
 
             // Grid Baud × Frame
-            public IEnumerable<Program.PortProfile> PortProfilesFor(string portName)
+            public IEnumerable<PortProfile> PortProfilesFor(string portName)
             {
                 foreach (int baud in BaudRates)
                 {
-                    foreach (Program.Frame fr in Frames)
+                    foreach (Frame fr in Frames)
                     {
-                        yield return new Program.PortProfile
+                        yield return new PortProfile
                         {
                             PortName = portName,
                             Baud = baud,
@@ -715,9 +715,9 @@ namespace ObdeNex.Scale
 
             public SerialPort Open()
             {
-                System.IO.Ports.Parity par = ParseParity(Parity);
-                System.IO.Ports.StopBits sb = ParseStopBits(StopBits);
-                SerialPort sp = new SerialPort(PortName, Baud, par, DataBits, sb);
+                System.IO.Ports.Parity parity = ParseParity(Parity);
+                System.IO.Ports.StopBits stopBits = ParseStopBits(StopBits);
+                SerialPort sp = new SerialPort(PortName, Baud, parity, DataBits, stopBits);
                 sp.Handshake = Handshake.None;
                 sp.Encoding = Encoding.ASCII;
                 sp.NewLine = "\r\n";
@@ -748,27 +748,27 @@ namespace ObdeNex.Scale
 
         private static class Cli
         {
-            public static Program.PortProfile TryParse(string[] args)
+            public static PortProfile TryParse(string[] args)
             {
                 if (args == null || args.Length == 0) return null;
 
-                Program.PortProfile prof = new Program.PortProfile();
+                PortProfile prof = new PortProfile();
                 bool any = false;
 
                 for (int i = 0; i < args.Length; i++)
                 {
-                    string a = args[i];
+                    string arg = args[i];
                     // The lambda moves the shared loop index forward, so a flag's value is
                     // consumed and not read again as a flag. A flag with no value gets null.
                     Func<string> next = () => (i + 1 < args.Length) ? args[++i] : null;
 
-                    if (a == "--port") { prof.PortName = next(); any = true; }
-                    else if (a == "--baud") { int b; if (int.TryParse(next(), out b)) { prof.Baud = b; any = true; } }
-                    else if (a == "--parity") { prof.Parity = next(); any = true; }
-                    else if (a == "--databits") { int d; if (int.TryParse(next(), out d)) { prof.DataBits = d; any = true; } }
-                    else if (a == "--stopbits") { prof.StopBits = next(); any = true; }
-                    else if (a == "--dtr") { prof.Dtr = ParseOnOff(next()); any = true; }
-                    else if (a == "--rts") { prof.Rts = ParseOnOff(next()); any = true; }
+                    if (arg == "--port") { prof.PortName = next(); any = true; }
+                    else if (arg == "--baud") { int baud; if (int.TryParse(next(), out baud)) { prof.Baud = baud; any = true; } }
+                    else if (arg == "--parity") { prof.Parity = next(); any = true; }
+                    else if (arg == "--databits") { int dataBits; if (int.TryParse(next(), out dataBits)) { prof.DataBits = dataBits; any = true; } }
+                    else if (arg == "--stopbits") { prof.StopBits = next(); any = true; }
+                    else if (arg == "--dtr") { prof.Dtr = ParseOnOff(next()); any = true; }
+                    else if (arg == "--rts") { prof.Rts = ParseOnOff(next()); any = true; }
                 }
 
                 // A profile is used only if a port name was given; any other flags on their own
@@ -793,18 +793,18 @@ namespace ObdeNex.Scale
 
         private static class LastGood
         {
-            public static Program.PortProfile TryLoad(string path)
+            public static PortProfile TryLoad(string path)
             {
                 try
                 {
                     if (!File.Exists(path)) return null;
                     string json = File.ReadAllText(path, Encoding.UTF8);
-                    return JsonSerializer.Deserialize<Program.PortProfile>(json);
+                    return JsonSerializer.Deserialize<PortProfile>(json);
                 }
                 catch { return null; }
             }
 
-            public static void TrySave(string path, Program.PortProfile p)
+            public static void TrySave(string path, PortProfile p)
             {
                 try
                 {
