@@ -343,11 +343,11 @@ namespace CashRegisterInterface.Providers.Ingenico
                 // Convert.ToByte throws if the configured VAT index is outside 0 to 255.
                 stDepartments[hData].u8TaxIndex = Convert.ToByte(m.CashRegisterVatRateIndex);
                 stDepartments[hData].szDeptName = m.Name;
-                stDepartments[hData].iUnitType = (GMPSmartDLL.EItemUnitTypes)Enum.Parse(typeof(GMPSmartDLL.EItemUnitTypes), "ITEM_NUMBER", true);
-                stDepartments[hData].u64Price = Convert.ToUInt64(0);
-                stDepartments[hData].iCurrencyType = (GMPSmartDLL.ECurrency)Enum.Parse(typeof(GMPSmartDLL.ECurrency), "CURRENCY_TL", true);
-                stDepartments[hData].u64Limit = Convert.ToUInt64(999999999);
-                stDepartments[hData].bLuchVoucher = Convert.ToByte(0);
+                stDepartments[hData].iUnitType = GMPSmartDLL.EItemUnitTypes.ITEM_NUMBER;
+                stDepartments[hData].u64Price = 0;
+                stDepartments[hData].iCurrencyType = GMPSmartDLL.ECurrency.CURRENCY_TL;
+                stDepartments[hData].u64Limit = 999999999;
+                stDepartments[hData].bLuchVoucher = 0;
                 hData++;
             }
 
@@ -415,7 +415,7 @@ namespace CashRegisterInterface.Providers.Ingenico
             // asked for.
             for (int i = 0; i < numberOfTotalRecordsReceived; i++)
             {
-                result.Add(stDepartments[i].u8TaxIndex.ToString().PadRight(10) + stDepartments[i].szDeptName.ToString().PadRight(10) + stDepartments[i].iUnitType.ToString().PadRight(15) + stDepartments[i].u64Price.ToString().PadRight(10) + stDepartments[i].iCurrencyType.ToString().PadRight(15) + stDepartments[i].u64Limit.ToString().PadRight(10));
+                result.Add(stDepartments[i].u8TaxIndex.ToString().PadRight(10) + stDepartments[i].szDeptName.PadRight(10) + stDepartments[i].iUnitType.ToString().PadRight(15) + stDepartments[i].u64Price.ToString().PadRight(10) + stDepartments[i].iCurrencyType.ToString().PadRight(15) + stDepartments[i].u64Limit.ToString().PadRight(10));
             }
 
             // ret is already known to be success at this point, so the check below never triggers.
@@ -500,14 +500,14 @@ namespace CashRegisterInterface.Providers.Ingenico
             {
                 stInvoice.source = 0;
                 stInvoice.amount = Convert.ToUInt64(header.amount);
-                stInvoice.currency = 949; //Türk lirası
+                stInvoice.currency = (ushort)GMPSmartDLL.ECurrency.CURRENCY_TL;
                 stInvoice.no = new byte[25];
                 ConvertAscToBcdArray(header.docSerial, ref stInvoice.no, stInvoice.no.Length);
                 stInvoice.date = new byte[3];
                 // The date is written as ddMMyy digits and then packed. For example, 5 March 2024
                 // gives "050324", then {0x05,0x03,0x24}, then reversed to {0x24,0x03,0x05}.
                 // issueDate must be set, or Value throws.
-                ConvertStringToHexArray(new System.IO.StringReader(header.issueDate.Value.Day.ToString().PadLeft(2, '0') + header.issueDate.Value.Month.ToString().PadLeft(2, '0') + header.issueDate.Value.Year.ToString().Substring(2, 2).PadLeft(2, '0')).ReadLine(), ref stInvoice.date, 3);
+                ConvertStringToHexArray(header.issueDate.Value.Day.ToString().PadLeft(2, '0') + header.issueDate.Value.Month.ToString().PadLeft(2, '0') + header.issueDate.Value.Year.ToString().Substring(2, 2).PadLeft(2, '0'), ref stInvoice.date, 3);
                 Array.Reverse(stInvoice.date);
             }
             // A docType 1 without an identity number is printed as a plain sale receipt, not an
@@ -543,7 +543,7 @@ namespace CashRegisterInterface.Providers.Ingenico
                         {
                             HandleErrorCode(ret);
                         }
-                        ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, this.GetTransactionHandle(CurrentInterface), ref OptionFlags, (ulong)7, 0, 10000);
+                        ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, this.GetTransactionHandle(CurrentInterface), ref OptionFlags, 7, 0, 10000);
                         if (ret != 0)
                         {
                             HandleErrorCode(ret);
@@ -589,7 +589,7 @@ namespace CashRegisterInterface.Providers.Ingenico
                         {
                             HandleErrorCode(ret);
                         }
-                        ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, (ulong)7, 0, 10000);
+                        ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, 7, 0, 10000);
                         if (ret != 0)
                         {
                             HandleErrorCode(ret);
@@ -634,7 +634,7 @@ namespace CashRegisterInterface.Providers.Ingenico
                         {
                             HandleErrorCode(ret);
                         }
-                        ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, (ulong)7, 0, 10000);
+                        ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, 7, 0, 10000);
                         if (ret != 0)
                         {
                             HandleErrorCode(ret);
@@ -901,10 +901,9 @@ namespace CashRegisterInterface.Providers.Ingenico
             // an empty result with default status.
             if (paymentItems.paymentType == 1)
             {
-                ushort GMP_KASA_CURRENCY_CODE = System.Convert.ToUInt16("949");
+                ushort GMP_KASA_CURRENCY_CODE = (ushort)GMPSmartDLL.ECurrency.CURRENCY_TL;
                 GMPSmartDLL.ST_PAYMENT_REQUEST[] stPaymentRequest = new GMPSmartDLL.ST_PAYMENT_REQUEST[1];
                 GMPSmartDLL.ST_EXCHANGE_PROFILE[] stExchange = new GMPSmartDLL.ST_EXCHANGE_PROFILE[4];
-                GMP_KASA_CURRENCY_CODE = Convert.ToUInt16(949);
                 ret = 0;
 
                 GMPSmartDLL.ST_TICKET stTicket = new GMPSmartDLL.ST_TICKET();
@@ -951,8 +950,7 @@ namespace CashRegisterInterface.Providers.Ingenico
                 byte in_stPaymentApplicationLength = 0;
                 GMPSmartDLL.ST_PAYMENT_APPLICATION_INFO[] stPaymentApplicationInfo2 = new GMPSmartDLL.ST_PAYMENT_APPLICATION_INFO[24];
                 uint amount = System.Convert.ToUInt32(paymentItems.price * 100);
-                ushort currency_code = 949;
-                // CURRENCY_TL
+                ushort currency_code = (ushort)GMPSmartDLL.ECurrency.CURRENCY_TL;
                 uint errorCode = GMPSmartDLL.Json_GMPSmartDLL.FP3_GetPaymentApplicationInfo(CurrentInterface, ref banksCount, ref in_stPaymentApplicationLength, ref stPaymentApplicationInfo2, 24);
                 if (errorCode != GMPSmartDLL.GMPSmartDLL.FPTR_SUCCESS)
                 {
@@ -981,9 +979,9 @@ namespace CashRegisterInterface.Providers.Ingenico
                 };
 
 
-                if ((int)currency_code == 0)
+                if (currency_code == 0)
                 {
-                    currency_code = (ushort)949;
+                    currency_code = (ushort)GMPSmartDLL.ECurrency.CURRENCY_TL;
                 }
                 // Each card attempt gets a new bank payment id.
                 stPaymentRequest[0].BankPaymentUniqueId = GenerateUniqueId();
@@ -1058,7 +1056,7 @@ namespace CashRegisterInterface.Providers.Ingenico
             }
              
             
-            ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, (ulong)7, 0, 10000);
+            ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, 7, 0, 10000);
            
             if (ret != 0)
             {
@@ -1149,7 +1147,7 @@ namespace CashRegisterInterface.Providers.Ingenico
                 if (ret == 0)
                 {
                     ulong OptionFlags = 0;
-                    ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, (ulong)7, 0, 10000);
+                    ret = GMPSmartDLL.GMPSmartDLL.FP3_OptionFlags(CurrentInterface, GetTransactionHandle(CurrentInterface), ref OptionFlags, 7, 0, 10000);
                 }
             }
             // On any failure the method tries to close the handle. It is forgotten only if the
@@ -1183,8 +1181,8 @@ namespace CashRegisterInterface.Providers.Ingenico
             {
                 
                 uint ret;
-                ushort currencyCode = (ushort)949;
-                byte unitType = 0; ;
+                ushort currencyCode = (ushort)GMPSmartDLL.ECurrency.CURRENCY_TL;
+                byte unitType = 0;
                 GMPSmartDLL.ST_TICKET stTicket = new GMPSmartDLL.ST_TICKET();
                 GMPSmartDLL.ST_ITEM stItem = new GMPSmartDLL.ST_ITEM();
                 Utils utils = new Utils();
