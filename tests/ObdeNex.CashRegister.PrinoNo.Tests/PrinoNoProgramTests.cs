@@ -95,7 +95,7 @@ public class PrinoNoProgramTests : IDisposable
     [Fact]
     public void HeaderStoresTheOrderOnceTheDeviceIsConnectedAndTheStepsAnswerOk()
     {
-        Assert.True(SpinWait.SpinUntil(() => Beko.isDeviceConnceted, 5000));
+        Assert.True(SpinWait.SpinUntil(() => Beko.isDeviceConnected, 5000));
         Assert.Empty(Call("CashRegisterHeader", new header { order_id = "A1" }).valid);
         Assert.Equal("A1", Config.get().order_id);
         Assert.Empty(Call("CashRegisterProductItem", new[] { Tea() }).valid);

@@ -30,9 +30,9 @@ namespace CashRegisterInterface.Conf
                 {
                     File.Delete(filepath);
                 }
-                using (StreamWriter sw_error = new StreamWriter(filepath, true))
+                using (StreamWriter writer = new StreamWriter(filepath, true))
                 {
-                    sw_error.Write(JsonConvert.SerializeObject(header));
+                    writer.Write(JsonConvert.SerializeObject(header));
                 }
             }
         }
@@ -71,9 +71,9 @@ namespace CashRegisterInterface.Conf
             // Serializes writers within this process only.
             lock (locker)
             {
-                using (StreamWriter sw_error = new StreamWriter(filepath, true))
+                using (StreamWriter writer = new StreamWriter(filepath, true))
                 {
-                    sw_error.WriteLine(DateTime.Now.ToString("dd-MM-yyyy HH:mm") + " : " + logMesaji);
+                    writer.WriteLine(DateTime.Now.ToString("dd-MM-yyyy HH:mm") + " : " + logMesaji);
                 }
             }
 

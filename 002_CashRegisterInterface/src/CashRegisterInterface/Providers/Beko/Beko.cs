@@ -31,7 +31,7 @@ namespace CashRegisterInterface.Providers.Beko
         /// Only deviceStateCallback writes this flag. Header refuses to store an order while it is
         /// false.
         /// </summary>
-        public static bool isDeviceConnceted = false;
+        public static bool isDeviceConnected = false;
         /// <summary>
         /// The body runs on Task.Run, so the hub's callback returns at once. A MessageBox shown
         /// here blocks only a pool thread until the user dismisses it.
@@ -100,23 +100,10 @@ namespace CashRegisterInterface.Providers.Beko
                 Console.WriteLine("TokenDotNet deviceStateCallback fiscalId: " + fiscalId);
 
                 if (isConnected)
-                    isDeviceConnceted = true;
+                    isDeviceConnected = true;
                 else
                 {
-                    isDeviceConnceted = false;
-
-                    Task.Run(() =>
-                    {
-                        return;
-                    });
-                    Task.Run(() =>
-                    {
-                        return;
-                    });
-                    Task.Run(() =>
-                    {
-                        return;
-                    });
+                    isDeviceConnected = false;
                 }
             });
         }
@@ -246,7 +233,7 @@ namespace CashRegisterInterface.Providers.Beko
         {
             var fiscalResult = new ApiResult();
 
-            if (!isDeviceConnceted)
+            if (!isDeviceConnected)
             {
                 fiscalResult.valid.Add(new Validation()
                 {

@@ -790,29 +790,29 @@ namespace CashRegisterInterface.Providers.Hugin
             // A null or empty reply leaves errorCode at 0, so it counts as success.
             if (!string.IsNullOrEmpty(response))
             {
-                List<string> reponse_list = new List<string>(response.Split('|'));
+                List<string> response_list = new List<string>(response.Split('|'));
                 int j = 0;
                 // The param list exists only for replies with more than two fields. Otherwise no
                 // index from 2 upward is reached, so the Add calls never hit a null list.
-                if (reponse_list.Count > 2)
+                if (response_list.Count > 2)
                 {
                     param = new List<string>();
                 }
-                foreach (string responp in reponse_list)
+                foreach (string field in response_list)
                 {
-                    if (!string.IsNullOrEmpty(responp))
+                    if (!string.IsNullOrEmpty(field))
                     {
                         if (j == 0)
                         {
-                            errorCode = int.Parse(responp);
+                            errorCode = int.Parse(field);
                         }
                         else if (j == 1)
                         {
-                            int.Parse(responp);
+                            int.Parse(field);
                         }
                         else
                         {
-                            param.Add(responp);
+                            param.Add(field);
                         }
                     }
                     else
@@ -913,7 +913,7 @@ namespace CashRegisterInterface.Providers.Hugin
             string result = String.Empty;
             try
             {
-                // Enum.ToObject accepts undefined numbers, for example 200. Their name is "200",
+                // The cast accepts undefined numbers, for example 200. Their name is "200",
                 // GetField returns null, and the resulting NullReferenceException lands in the
                 // catch below.
                 DescriptionAttribute[] attr = (DescriptionAttribute[])source.GetType().GetField(source.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
@@ -1240,7 +1240,7 @@ namespace CashRegisterInterface.Providers.Hugin
           
             try
             {
-                return DescriptionAttr((ErrorCode)Enum.ToObject(typeof(ErrorCode), errorCode));
+                return DescriptionAttr((ErrorCode)errorCode);
             }
             catch (Exception ex)
             {
