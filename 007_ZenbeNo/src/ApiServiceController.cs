@@ -10,7 +10,7 @@ namespace ZenbeNo
     [RoutePrefix("api/Service")]
     public class ApiServiceController : ApiController
     {
-        [EnableCorsAttribute("*", "*", "*", "X-My-Header")]
+        [EnableCors("*", "*", "*", "X-My-Header")]
         [Route("update")]
         [HttpPost]
         public async Task<string> update([FromBody] model model)
@@ -21,17 +21,17 @@ namespace ZenbeNo
             return "";
         }
 
-        [EnableCorsAttribute("*", "*", "*", "X-My-Header")]
+        [EnableCors("*", "*", "*", "X-My-Header")]
         [Route("display")]
         [HttpGet]
         public async Task<string> display()
         {
-            string displas = "";
+            string displays = "";
             foreach (var item in System.Windows.Forms.Screen.AllScreens)
             {
-                displas += item.DeviceName.Replace(@"\", "");
+                displays += item.DeviceName.Replace(@"\", "");
             }
-            return displas;
+            return displays;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace ZenbeNo
     /// </summary>
     public partial class App : Application
     {
-        private static System.Threading.Mutex m;
+        private static System.Threading.Mutex mutex;
 
         private void App_Startup(object sender, StartupEventArgs e)
         {
@@ -24,7 +24,7 @@ namespace ZenbeNo
 
             string displayName = "";
             bool createdNew;
-            m = new System.Threading.Mutex(true, "ZenbeNo", out createdNew);
+            mutex = new System.Threading.Mutex(true, "ZenbeNo", out createdNew);
             if (!createdNew)
             {
                 Environment.Exit(0);

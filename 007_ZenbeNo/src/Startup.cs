@@ -32,7 +32,7 @@ namespace ZenbeNo
             catch (Exception ex)
             {
                 Debug.WriteLine(ex.ToString());
-                System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Startup:" + ex.Message.ToString());
+                System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Startup:" + ex.Message);
             }
 
         }
