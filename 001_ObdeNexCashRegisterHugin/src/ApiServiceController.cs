@@ -143,7 +143,6 @@ namespace ObdeNex.CashRegister.Hugin
                     {
                         cashRegister = new CashRegister();
                     }
-                    cashRegister.connection = cashRegister.connection;
                     if (apiResult.valid.Count == 0)
                     {
                         cashRegister.isConnected = (bool)apiResult.result;
@@ -462,7 +461,7 @@ namespace ObdeNex.CashRegister.Hugin
                 return apiResult;
             }
 
-            return Program.cashRegisterProvider.PaymentItem(paymentItems); ;
+            return Program.cashRegisterProvider.PaymentItem(paymentItems);
         }
         [EnableCors(
          origins: "*",
@@ -499,7 +498,7 @@ namespace ObdeNex.CashRegister.Hugin
                 return apiResult;
             }
 
-            return Program.cashRegisterProvider.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id); ;
+            return Program.cashRegisterProvider.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
         }
         [EnableCors(
         origins: "*",
@@ -520,7 +519,7 @@ namespace ObdeNex.CashRegister.Hugin
                 return apiResult;
             }
             string[] remarks = new string[0];
-            return Program.cashRegisterProvider.CloseReceipt(remarks, cashRegister.order_id); ;
+            return Program.cashRegisterProvider.CloseReceipt(remarks, cashRegister.order_id);
         }
         [EnableCors(
         origins: "*",
@@ -619,7 +618,6 @@ namespace ObdeNex.CashRegister.Hugin
                     {
                         cashRegister = new CashRegister();
                     }
-                    cashRegister.connection = cashRegister.connection;
                     if (apiResult.valid.Count == 0)
                     {
                         cashRegister.isConnected = (bool)apiResult.result;

@@ -34,8 +34,8 @@ namespace ObdeNex.CashRegister.Hugin
         void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
-            System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
-            Config.log("Error : " + e.Message.ToString());
+            System.Diagnostics.EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message);
+            Config.log("Error : " + e.Message);
         }
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {

@@ -32,7 +32,7 @@ namespace ObdeNex.CashRegister.Hugin
             }
             catch (Exception e)
             {
-                Config.log("Startup:" + e.Message.ToString());
+                Config.log("Startup:" + e.Message);
             }
 
         }

@@ -20,7 +20,7 @@ namespace ObdeNex.CashRegister.Ingenico
     [RoutePrefix("api/Service")]
     public class ApiServiceController : ApiController
     {
-        [RouteAttribute("CashRegisterHeader")]
+        [Route("CashRegisterHeader")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterHeader(header header)
@@ -52,7 +52,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterConnection")]
+        [Route("CashRegisterConnection")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterConnection(Connection connection)
@@ -76,7 +76,7 @@ namespace ObdeNex.CashRegister.Ingenico
 
                 cashRegister.isConnected = false;
 
-                Program.cashRegisterProvider = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
 
                 result = Program.cashRegisterProvider.Connection(cashRegister.connection);
 
@@ -107,7 +107,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterReConnection")]
+        [Route("CashRegisterReConnection")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterReConnection()
@@ -123,12 +123,11 @@ namespace ObdeNex.CashRegister.Ingenico
 
                     cashRegister.isConnected = false;
 
-                    Program.cashRegisterProvider = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
 
                     result = Program.cashRegisterProvider.Connection(cashRegister.connection);
 
                     if (cashRegister == null) { cashRegister = new CashRegister(); }
-                    cashRegister.connection = cashRegister.connection;
                     if (result.valid.Count == 0)
                     {
                         cashRegister.isConnected = true;
@@ -160,7 +159,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterUpdateParameter")]
+        [Route("CashRegisterUpdateParameter")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterUpdateParameter()
@@ -186,7 +185,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterDisConnection")]
+        [Route("CashRegisterDisConnection")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterDisConnection()
@@ -204,7 +203,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterVoidReceipt")]
+        [Route("CashRegisterVoidReceipt")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterVoidReceipt(string order_id)
@@ -224,7 +223,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterVoidLastReceipt")]
+        [Route("CashRegisterVoidLastReceipt")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterVoidLastReceipt()
@@ -260,7 +259,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterXReport")]
+        [Route("CashRegisterXReport")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterXReport()
@@ -278,7 +277,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterGetSale")]
+        [Route("CashRegisterGetSale")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterGetSale()
@@ -295,7 +294,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterZReport")]
+        [Route("CashRegisterZReport")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterZReport()
@@ -314,7 +313,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterPeriodicDateReport")]
+        [Route("CashRegisterPeriodicDateReport")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterPeriodicDateReport(PeriodicDateReport periodicDateReport)
@@ -331,7 +330,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterSale")]
+        [Route("CashRegisterSale")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterSale(Sale sales)
@@ -349,7 +348,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterProductItem")]
+        [Route("CashRegisterProductItem")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterProductItem(System.Collections.Generic.List<ProductItem> saleItems)
@@ -367,7 +366,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return result;
         }
-        [RouteAttribute("CashRegisterPaymentItem")]
+        [Route("CashRegisterPaymentItem")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterPaymentItem(PaymentItem paymentItems)
@@ -386,7 +385,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterReloadTransaction")]
+        [Route("CashRegisterReloadTransaction")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterReloadTransaction(int paymentIndex)
@@ -405,7 +404,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterCancelPaymentItem")]
+        [Route("CashRegisterCancelPaymentItem")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterCancelPaymentItem(int paymentSequenceNo, string order_id)
@@ -424,7 +423,7 @@ namespace ObdeNex.CashRegister.Ingenico
             return result;
         }
 
-        [RouteAttribute("CashRegisterCloseReceipt")]
+        [Route("CashRegisterCloseReceipt")]
         [HttpPost]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterCloseReceipt(closeReceipt closeReceipt)
@@ -437,7 +436,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return Program.cashRegisterProvider.CloseReceipt(closeReceipt.remarks, closeReceipt.order_id);
         }
-        [RouteAttribute("CashRegisterCloseLastReceipt")]
+        [Route("CashRegisterCloseLastReceipt")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterCloseLastReceipt()
@@ -451,7 +450,7 @@ namespace ObdeNex.CashRegister.Ingenico
             CashRegister config = Config.get();
             return Program.cashRegisterProvider.CloseReceipt(new string[0], config.order_id);
         }
-        [RouteAttribute("CashRegisterIdleStatus")]
+        [Route("CashRegisterIdleStatus")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult CashRegisterIdleStatus()
@@ -464,7 +463,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             return Program.cashRegisterProvider.IdleStatus();
         }
-        [RouteAttribute("health_check")]
+        [Route("health_check")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult health_check()
@@ -473,7 +472,7 @@ namespace ObdeNex.CashRegister.Ingenico
 
             return result;
         }
-        [RouteAttribute("exit")]
+        [Route("exit")]
         [HttpGet]
         [EnableCors(origins: "*", headers: "*", methods: "*", exposedHeaders: "ObdeNex-CashRegister-Ingenico")]
         public ApiResult exit()
@@ -516,7 +515,7 @@ namespace ObdeNex.CashRegister.Ingenico
 
                     cashRegister.isConnected = false;
 
-                    Program.cashRegisterProvider = new CashRegisterProviderFactory((CashRegisterProvider)cashRegister.connection.providerID).Create();
+                    Program.cashRegisterProvider = new CashRegisterProviderFactory(cashRegister.connection.providerID).Create();
                     for (int i = 0; i < 4; i++)
                     {
                         if (result.status != HttpStatusCode.OK)
@@ -527,7 +526,6 @@ namespace ObdeNex.CashRegister.Ingenico
 
 
                     if (cashRegister == null) { cashRegister = new CashRegister(); }
-                    cashRegister.connection = cashRegister.connection;
                     if (result.valid.Count == 0)
                     {
                         cashRegister.isConnected = (bool)result.result;

@@ -37,8 +37,8 @@ namespace ObdeNex.CashRegister.Ingenico
         void UnhandledExceptionHandler(Object sender, UnhandledExceptionEventArgs args)
         {
             Exception e = (Exception)args.ExceptionObject;
-            EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message.ToString());
-            Config.log("Error : " + e.Message.ToString());
+            EventLog.WriteEntry("ObdeNex.WindowsService", "Error:" + e.Message);
+            Config.log("Error : " + e.Message);
 
         }
 

@@ -26,8 +26,7 @@ namespace ObdeNex.CashRegister.Ingenico
         static void Main()
         {
 
-            int procCount = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length;
-            if (procCount > 1)
+            if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length > 1)
             {
                 Environment.Exit(1);
             }

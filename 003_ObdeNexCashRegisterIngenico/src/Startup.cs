@@ -22,7 +22,7 @@ namespace ObdeNex.CashRegister.Ingenico
             }
             catch (Exception e)
             {
-                Config.log("Startup:" + e.Message.ToString());
+                Config.log("Startup:" + e.Message);
             }
         }
     }

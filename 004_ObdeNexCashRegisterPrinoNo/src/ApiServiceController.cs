@@ -147,7 +147,6 @@ namespace ObdeNex.CashRegister.PrinoNo
                         cashRegisterConfig = new CashRegisterInterface.Conf.CashRegister();
                     }
 
-                    cashRegisterConfig.connection = cashRegisterConfig.connection;
 
                     if (result.valid.Count == 0)
                     {
@@ -628,7 +627,6 @@ namespace ObdeNex.CashRegister.PrinoNo
                         cashRegister = new CashRegisterInterface.Conf.CashRegister();
                     }
 
-                    cashRegister.connection = cashRegister.connection;
 
                     if (apiResult.valid.Count == 0)
                     {

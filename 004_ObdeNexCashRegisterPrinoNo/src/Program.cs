@@ -53,8 +53,7 @@ namespace ObdeNex.CashRegister.PrinoNo
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            var w = new MainWindow(WebApp.Start<Startup>(url: "http://127.0.0.1:9000/"));
-            Application.Run(w);
+            Application.Run(new MainWindow(WebApp.Start<Startup>(url: "http://127.0.0.1:9000/")));
 
         }
 
@@ -83,7 +82,7 @@ namespace ObdeNex.CashRegister.PrinoNo
             }
             catch (Exception err)
             {
-                Config.log("Startup:" + err.Message.ToString());
+                Config.log("Startup:" + err.Message);
             }
         }
 
