@@ -102,7 +102,7 @@ namespace ObdeNex.GCallerID
             {
                 using (HttpClient client = new HttpClient())
                 {
-                    string responseBody = await client.GetStringAsync(uri); 
+                    await client.GetStringAsync(uri);
                 }
             }
             catch(Exception)
