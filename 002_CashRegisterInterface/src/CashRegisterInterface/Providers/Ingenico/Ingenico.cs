@@ -1013,22 +1013,21 @@ namespace CashRegisterInterface.Providers.Ingenico
             }
             else if (paymentItems.paymentType == 9)
             {   //iskonto
-                uint ret2 = 61451;
                 GMPSmartDLL.ST_TICKET stTicket = new GMPSmartDLL.ST_TICKET();
                 // The discount is sent as a negative line of price × 100 hundredths, labelled
                 // "INDIRIM".
-                ret2 = GMPSmartDLL.Json_GMPSmartDLL.FP3_Minus(CurrentInterface, GetTransactionHandle(CurrentInterface), System.Convert.ToInt32(paymentItems.price * 100), "INDIRIM", ref stTicket, 65535, 10000);
-                if (ret2 != 0)
+                ret = GMPSmartDLL.Json_GMPSmartDLL.FP3_Minus(CurrentInterface, GetTransactionHandle(CurrentInterface), System.Convert.ToInt32(paymentItems.price * 100), "INDIRIM", ref stTicket, 65535, 10000);
+                if (ret != 0)
                 {
-                    HandleErrorCode(ret2);
+                    HandleErrorCode(ret);
                     apiResult.status = HttpStatusCode.BadRequest;
-                    apiResult.valid.Add(new Validation { value = DisplayErrorMessage(ret2) });
+                    apiResult.valid.Add(new Validation { value = DisplayErrorMessage(ret) });
                     return apiResult;
                 }
                 apiResult.result = stTicket.totalNumberOfPayments;
                 apiResult.status = HttpStatusCode.OK;
 
-                HandleErrorCode(ret2);
+                HandleErrorCode(ret);
             }
 
             return apiResult;
@@ -1129,8 +1128,8 @@ namespace CashRegisterInterface.Providers.Ingenico
                     this.ClearTransactionUniqueId(CurrentInterface);
                 }
 
-                byte[] dummy1 = new byte[] { (byte)'t', (byte)'e', (byte)'s', (byte)'t', (byte)'d', (byte)'a', (byte)'t', (byte)'a' };
-                ret = GMPSmartDLL.GMPSmartDLL.FP3_Start(CurrentInterface, ref hTrx, this.isBackground, this.GetUniqueIdByInterface(CurrentInterface), 24, this.TsmSign, (this.TsmSign == null) ? 0 : this.TsmSign.Length, dummy1, dummy1.Length, 10000);
+                byte[] userData = new byte[] { (byte)'t', (byte)'e', (byte)'s', (byte)'t', (byte)'d', (byte)'a', (byte)'t', (byte)'a' };
+                ret = GMPSmartDLL.GMPSmartDLL.FP3_Start(CurrentInterface, ref hTrx, this.isBackground, this.GetUniqueIdByInterface(CurrentInterface), 24, this.TsmSign, (this.TsmSign == null) ? 0 : this.TsmSign.Length, userData, userData.Length, 10000);
                 this.AddTrxHandles(CurrentInterface, hTrx, this.isBackground);
                 // On 2080 the handle returned by the device is dropped at once, and the failure
                 // path below then closes with a zero handle.
